@@ -1,0 +1,71 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ThemeItem : MonoBehaviour
+{
+    public int id;
+    public Text priceText;
+    public THEME_STATUS status;
+    public GameObject[] selectedIcons;
+    public GameObject[] lockedIcons;
+    public Text[] texts;
+    public Image[] images;
+    private void OnEnable()
+    {
+
+    }
+	public void SetColor(float alpha){
+		for (int i = 0; i < texts.Length; i++) {
+			if (texts [i] != null) {
+				texts [i].canvasRenderer.SetAlpha (alpha);
+			}
+		}
+		for (int i = 0; i < images.Length; i++) {
+			if (images [i] != null) {
+				images [i].canvasRenderer.SetAlpha (alpha);
+			}
+		}
+	}
+	public void Active(){
+
+	}
+
+    public void UnlockTheme()
+    {
+        for (int i = 0; i < lockedIcons.Length; i++)
+        {
+            if (lockedIcons[i] != null)
+            {
+                lockedIcons[i].SetActive(false);
+            }
+        }
+
+        CoreData.SetOpenTheme(id, true);
+        status = THEME_STATUS.OPENED;
+    }
+
+    public void UnSelect()
+    {
+        for (int i = 0; i < selectedIcons.Length; i++)
+        {
+            if (selectedIcons[i] != null)
+            {
+                selectedIcons[i].SetActive(false);
+            }
+        }
+    }
+
+    public void SelectTheme(bool sound = true)
+    {
+
+    }
+
+    public void PayDiamonds()
+    {
+    }
+    public void PlayVideo()
+    {
+        SoundManager.instance.PlayGameButton();
+        AdsManager.instance.ShowRewardAds(VIDEOREWARD.UNLOCKTHEME);
+    }
+}
