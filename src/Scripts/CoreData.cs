@@ -55,6 +55,10 @@ public class CoreData : MonoBehaviour {
 	public static void SetCurrentSong(string id){
 		PlayerPrefs.SetString("current_song",id);
 	}
+	public static int GetBestScore()
+	{
+		return GetBestScore(instance.GetCurrentSong().path);
+	}
 	public static int GetBestScore(string id)
 	{
         if (RemoteCfg.GetBool(RemoteCfg.Key.Level_Enable))

@@ -25,7 +25,7 @@ public class AchievementObj
 		return null;
 	}
 
-	public static void CheckTypes(AchievementType[] types)
+	public static void CheckTypes(params AchievementType[] types)
 	{
 		for( int i = types.Length - 1; i >= 0; i--)
 		{

@@ -75,22 +75,16 @@ public enum FIRE_EVENT
     fullads_game_cached,
     SongAchievement,
     SongAchievement_Play,
-    SongAchievement_Skip
+    SongAchievement_Skip,
+    CLICK_FREEGIFT_SHOW,
+    CLICK_FREEGIFT_FREE,
+    Level_Complete,
+    Level_Skip_Play_Next,
+    Level_Skip_Continue,
+    SONG_CONTINUE
 
 }
 
-public enum GAME_STAGE
-{
-    Normal,
-    Stretch,
-    NonStop,
-    Timing,
-    Aiming,
-    Relax,
-    HyperJump,
-    Switching
-}
-    
 public enum FREEVIDEO_TYPE
 {
     SONG,
@@ -291,7 +285,8 @@ public enum SONG_PLAY_COST
 public enum PopUpAnimate
 {
     SLIDEDOWN,
-    FADEIN
+    FADEIN,
+    Move_Scale_All
 }
 public enum IronSourceBannerPosition {
     TOP = 1,

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [System.Serializable]
-public class ColorSet{
+public partial class ColorSet{
     public Color blockBody;
 	public Color blockBottom;
     public Color blockTop = Color.white;

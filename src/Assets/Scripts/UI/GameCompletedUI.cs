@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using UnityEngine.Purchasing;
-using ContentReader;
 using System.ComponentModel.Design;
 
 public class GameCompletedUI : MonoBehaviour

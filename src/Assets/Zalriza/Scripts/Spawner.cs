@@ -1236,12 +1236,10 @@ public class Spawner : MonoBehaviour, GameSubscriber
     #endregion
 }
 
-public class ColorSet
+public partial class ColorSet
 {
     public Color neonBorder; 
     public Color background;
     public Color normalBlock;
-    public Color blockBody;
     public Color particles;
-    public Color combo;
 }

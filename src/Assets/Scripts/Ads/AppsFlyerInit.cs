@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AppsFlyerInit : MonoBehaviour
+{
+	public string appsFlyerKey;
+}

@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Firebase;
+using Firebase.Auth;
+using Firebase.Database;
+
+public enum Available
+{
+	UNKNOWN,
+	AVAILABLE,
+	UNAVAILABLE
+}
+
+public class FirebaseSDK : MonoBehaviour
+{
+	public static FirebaseSDK instance;
+	public static Available firebaseStatus = Available.UNKNOWN;
+
+	public DatabaseReference db;
+	public FirebaseAuth auth;
+
+	void Awake()
+	{
+		if (instance == null)
+		{
+			instance = this;
+			DontDestroyOnLoad(gameObject);
+			InitFirebase();
+		}
+		else if (instance != null)
+		{
+			Destroy(gameObject);
+		}
+	}
+
+	void InitFirebase()
+	{
+		firebaseStatus = Available.UNKNOWN;
+		FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
+		{
+			if (!task.IsFaulted && !task.IsCanceled && task.Result == DependencyStatus.Available)
+			{
+				auth = FirebaseAuth.DefaultInstance;
+				auth.StateChanged += (sender, e) => CoreUser.instance.AuthStateChanged();
+				db = FirebaseDatabase.DefaultInstance.RootReference;
+				firebaseStatus = Available.AVAILABLE;
+				RemoteCfg.instance.LoadRemoteConfig();
+			}
+			else
+			{
+				firebaseStatus = Available.UNAVAILABLE;
+				Debug.LogError("Firebase is not available: " + (task.IsFaulted ? task.Exception.ToString() : task.Result.ToString()));
+			}
+		});
+	}
+
+	public void UpdateValues(Dictionary<string, object> values)
+	{
+		db.UpdateChildrenAsync(values);
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for Firebase.FirebaseApp (Firebase Unity SDK): the dependencies are always available here.
+using System.Threading.Tasks;
+
+namespace Firebase
+{
+	public enum DependencyStatus { Available, UnavailableOther }
+
+	public sealed class FirebaseApp
+	{
+		public static FirebaseApp DefaultInstance { get; } = new FirebaseApp();
+		public static Task<DependencyStatus> CheckAndFixDependenciesAsync() => Task.FromResult(DependencyStatus.Available);
+	}
+}

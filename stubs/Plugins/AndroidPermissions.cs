@@ -1,0 +1,21 @@
+// Stand-in for AndroidPermissionsManager and AndroidPermissionCallback (Android runtime-permission plugin): every permission is granted.
+using System;
+
+public class AndroidPermissionCallback
+{
+	internal readonly Action<string> onGranted, onDenied;
+	public AndroidPermissionCallback(Action<string> onGrantedCallback, Action<string> onDeniedCallback)
+	{
+		onGranted = onGrantedCallback;
+		onDenied = onDeniedCallback;
+	}
+}
+
+public static class AndroidPermissionsManager
+{
+	public static bool IsPermissionGranted(string permissionName) => true;
+	public static void RequestPermission(string[] permissionNames, AndroidPermissionCallback callback)
+	{
+		foreach (string p in permissionNames) callback.onGranted?.Invoke(p);
+	}
+}

@@ -1,0 +1,52 @@
+// Stand-in for UnityEngine.Object (Unity engine): Unity's null for destroyed objects, Destroy at the end of the frame,
+// DontDestroyOnLoad, Instantiate as the serializer clones.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		internal bool destroyed;
+		internal string _name = "";
+
+		public string name
+		{
+			get { return this is Component c ? (c.gameObject != null ? c.gameObject._name : "") : _name; }
+			set { if (this is Component c) c.gameObject._name = value; else _name = value; }
+		}
+
+		static bool Same(Object a, Object b)
+		{
+			bool an = (object)a == null || a.destroyed, bn = (object)b == null || b.destroyed;
+			if (an || bn) return an && bn;
+			return ReferenceEquals(a, b);
+		}
+		public static bool operator ==(Object a, Object b) => Same(a, b);
+		public static bool operator !=(Object a, Object b) => !Same(a, b);
+		public static implicit operator bool(Object o) => !Same(o, null);
+		public override bool Equals(object other) => other is Object o ? Same(this, o) : other == null && destroyed;
+		public override int GetHashCode() => base.GetHashCode();
+		public override string ToString() => name + " (" + GetType().FullName + ")";
+
+		public static void Destroy(Object obj) { if (!Same(obj, null)) Engine.QueueDestroy(obj); }
+		public static void DontDestroyOnLoad(Object target)
+		{
+			Transform t = target is GameObject g ? g.transform : (target as Component)?.transform;
+			if (t == null) return;
+			while (t.parent != null) t = t.parent;
+			t.gameObject.dontDestroy = true;
+		}
+
+		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false);
+		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, true);
+		public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false);
+
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			var list = new List<T>();
+			foreach (var o in Engine.LiveObjectsOf(typeof(T))) list.Add((T)o);
+			return list.ToArray();
+		}
+	}
+}
