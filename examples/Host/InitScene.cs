@@ -1,4 +1,5 @@
 // Host: the first scene, Init: the managers kept across scenes (DontDestroyOnLoad) and the loading script.
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using static Build;
@@ -16,7 +17,7 @@ public static class InitScene
 		Add<SuperpoweredSDK>("SuperpoweredSDK", null);
 		AdsManager ads = Add<AdsManager>("AdsManager", null);
 		ads.adn = ads.secondaryAdn = ads.gameObject.AddComponent<AdIronSource>();
-		ads.secondaryCountries = new System.Collections.Generic.List<string>();
+		ads.secondaryCountries = new List<string>();
 		ads.gameObject.AddComponent<AppsFlyerInit>();
 		Add<CoreUser>("CoreUser", null);
 		Add<FirebaseSDK>("FirebaseSDK", null);
@@ -35,7 +36,7 @@ public static class InitScene
 		CoreData d = Add<CoreData>("CoreData", null);
 		d.ballGradient = new Gradient[HomeScene.BallCount];
 		for (int i = 0; i < d.ballGradient.Length; i++) d.ballGradient[i] = new Gradient();
-		d.achievementList = new System.Collections.Generic.List<AchievementObj>();
+		d.achievementList = new List<AchievementObj>();
 		int[,] goals = {
 			{ 1, 20 }, { 100, 20 }, { 250, 30 }, { 500, 40 }, { 1000, 50 }, { 1, 10 }, { 10, 20 }, { 0, 50 },
 			{ 5, 10 }, { 10, 20 }, { 0, 50 }, { 10, 50 }, { 5, 10 }, { 10, 20 }, { 0, 50 }, { 2, 20 }, { 0, 50 },

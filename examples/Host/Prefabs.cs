@@ -11,6 +11,7 @@ public static class Prefabs
 	{
 		Both("MessagePopup", MessagePopup);
 		Both("DailyGift", DailyGift);
+		Both("Tips", Tips);
 	}
 
 	public static void Both(string name, Func<GameObject> build)
@@ -65,5 +66,16 @@ public static class Prefabs
 		g.claimBtn = Call(Label(Button("Claim", w, ""), "CLAIM"), g, "Claim").gameObject;
 		Call(Label(Button("Close", w, ""), "CLOSE"), g, "Close");
 		return g.gameObject;
+	}
+
+	// Shown while a song downloads from Home (style 2, no close button) or from the tips button (style 1).
+	static GameObject Tips()
+	{
+		Transform w = Popup("Tips", out Tips t);
+		t.title1 = Label(Text("Title1", w), "TIPS").gameObject;
+		t.title2 = Label(Text("Title2", w), "LOADING").gameObject;
+		Label(Text("Text", w), "TIP_TEXT");
+		t.closeBtn = Call(Label(Button("Close", w, ""), "CLOSE"), t, "Close").gameObject;
+		return t.gameObject;
 	}
 }

@@ -42,7 +42,7 @@ public static class Program
 		switch (a[0])
 		{
 			case "wait": EngineHost.Run(float.Parse(a[1], Inv)); break;
-			case "click": Click(a); EngineHost.Frame(); break;
+			case "click": EngineHost.Post(() => Click(a)); EngineHost.Frame(); break;
 			case "press": EngineHost.PointerDown(float.Parse(a[1], Inv), float.Parse(a[2], Inv)); EngineHost.Frame(); break;
 			case "move": EngineHost.PointerMove(float.Parse(a[1], Inv), float.Parse(a[2], Inv)); EngineHost.Frame(); break;
 			case "release": EngineHost.PointerUp(); EngineHost.Frame(); break;

@@ -1,24 +1,25 @@
 // Host: the game scene Theme1 (ball, blocks, camera rig, game UI) and the prefabs it loads, built in code.
 // World: blocks climb in y (Block_Span apart), the ball hops up from block to block, the camera rig follows it.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static Build;
 
 public static class Theme1Scene
 {
 	public static void Register()
 	{
-		EngineHost.RegisterScene("Theme1", Build);
+		EngineHost.RegisterScene("Theme1", BuildScene);
 		// Remote config Continue_UI_Style 0 or 1 (default) picks ContinueUI1 or ContinueUI2.
 		EngineHost.RegisterPrefab("Continue/ContinueUI1", () => ContinueUI(true));
 		EngineHost.RegisterPrefab("Continue/ContinueUI2", () => ContinueUI(false));
-		// Reached a level that unlocks a song (GameController.SwitchNewLevel); Enable_NewArt picks the folder.
-		EngineHost.RegisterPrefab("Prefabs1/UnlockNewSong", UnlockNewSong);
-		EngineHost.RegisterPrefab("Prefabs/UnlockNewSong", UnlockNewSong);
+		// Popups of plain play: a level that unlocks a song (GameController.SwitchNewLevel), an achievement
+		// reached on the results (GameCompletedUI: score, revive, retry).
+		Prefabs.Both("UnlockNewSong", UnlockNewSong);
+		Prefabs.Both("AchievementPopUp", AchievementPopUp);
 	}
 
-	static void Build()
+	static void BuildScene()
 	{
 		GameController gc = Add<GameController>("GameController", null);
 
@@ -39,13 +40,13 @@ public static class Theme1Scene
 		Obj("Sphere1", explosion.transform).AddComponent<SpriteRenderer>();
 		GameObject collector = Obj("Collector", follow.transform);
 		collector.AddComponent<Colletor>();
-		Box(collector, new Vector3(0, -10, 0), new Vector3(200, 6, 10));
+		Box(collector, new Vector3(0, -14, 0), new Vector3(200, 6, 10));
 		GameObject death = Obj("DeathTrigger", follow.transform);
 		death.AddComponent<DeathTrigger>();
-		Box(death, new Vector3(0, -115, 11), new Vector3(200, 200, 6));
+		Box(death, new Vector3(0, -117, 11), new Vector3(200, 200, 6));
 
 		// Ball (named "Ball": Diamond and LineBreak look for that name).
-		GameObject ballGo = Obj("Ball", null);
+		GameObject ballGo = Obj("Ball");
 		Physics2 ph = ballGo.AddComponent<Physics2>();
 		Ball ball = ballGo.AddComponent<Ball>();
 		ball.ph = ph;
@@ -55,7 +56,7 @@ public static class Theme1Scene
 		ball.playerFlyScore = Obj("FlyScore", ballGo.transform).AddComponent<ParticleSystem>();
 		ph.trail = Obj("Trail", ballGo.transform).AddComponent<TrailRenderer>();
 		ph.flyCurve = Curve(0, 0, 1, 1);
-		GameObject road = Obj("BoostRoad", null, false);
+		GameObject road = Obj("BoostRoad", active: false);
 		for (int i = 0; i < 10; i++)
 		{
 			Diamond d = Diamond(i.ToString(), road.transform, Vector3.zero);
@@ -63,7 +64,7 @@ public static class Theme1Scene
 			d.gameObject.tag = "BoostRoad";
 		}
 		ph.boostRoad = road;
-		GameObject scoreEffect = Obj("ScoreEffect", null, false);
+		GameObject scoreEffect = Obj("ScoreEffect", active: false);
 		scoreEffect.tag = "ScoreEffect";
 		ball.scoreEffect = scoreEffect.AddComponent<TextMesh>();
 		scoreEffect.AddComponent<Animation>();
@@ -72,7 +73,7 @@ public static class Theme1Scene
 		// Spawner and its block: blockList[0] is this block, the others are its clones.
 		Spawner sp = Add<Spawner>("Spawner", null);
 		sp.block = Block();
-		sp.boostObj = Obj("BoostObj", null, false);
+		sp.boostObj = Obj("BoostObj", active: false);
 		sp.followCamera = follow.gameObject;
 		sp.bgsIm = new Image[0];
 		sp.comboColors = new Color[0];
@@ -87,11 +88,14 @@ public static class Theme1Scene
 		bolider.ps = bolider.gameObject.AddComponent<ParticleSystem>();
 
 		// Background effects (Ball.listLine, listBoostLine) and the skin manager.
-		Transform bg = Obj("BackgroundCanvas", null).transform;
+		Transform bg = Obj("BackgroundCanvas").transform;
 		ball.listLine = new List<BackgroundLine> { Obj("BackgroundLine", bg).AddComponent<BackgroundLine>() };
 		ball.listBoostLine = new List<BackgroundBoost> { Obj("BackgroundBoost", bg).AddComponent<BackgroundBoost>() };
-		ball.listLine[0].gameObject.AddComponent<Image>();
-		ball.listBoostLine[0].gameObject.AddComponent<Image>();
+		foreach (Component c in new Component[] { ball.listLine[0], ball.listBoostLine[0] })
+		{
+			c.gameObject.AddComponent<RectTransform>();
+			c.gameObject.AddComponent<Image>();
+		}
 		BGManager bgm = Add<BGManager>("BGManager", null);
 		bgm.renderers = new Renderer[] { Obj("Background", bgm.transform).AddComponent<MeshRenderer>() };
 		bgm.renderers[0].sharedMaterials = Mats(1);
@@ -100,7 +104,7 @@ public static class Theme1Scene
 		bgm.crowd = Obj("Crowd", bgm.transform).AddComponent<ParticleSystem>();
 
 		// UI
-		Transform canvas = Obj("Canvas", null).transform;
+		Transform canvas = Obj("Canvas").transform;
 		UIController ui = canvas.gameObject.AddComponent<UIController>();
 		ui.flash = Image("Flash", canvas);
 		gc.overlay = Image("Overlay", canvas, false);
@@ -122,7 +126,7 @@ public static class Theme1Scene
 	// The block template: what Block.Make finds, Square tagged Block with the landing box (top at the block's y).
 	static GameObject Block()
 	{
-		GameObject go = Obj("Block", null);
+		GameObject go = Obj("Block");
 		Block b = go.AddComponent<Block>();
 		b.curve = Curve(0, 0, 0.6f, -0.5f, 1, 0);
 		b.curve_moving = Curve(0, -1, 1, 1);
@@ -216,20 +220,20 @@ public static class Theme1Scene
 		g.diamondText = Text("Diamond", t);
 		g.completedText = Text("Completed", t);
 		g.endlessText = Text("Endless", t);
-		g.rankText = Text("Text", Button("Rank", t, g.Rank_Click).transform);
-		g.menuButton = Button("Menu", t, g.Back);
-		g.replayButton = Button("Replay", t, g.Replay);
-		g.shareButton = Button("Share", t, g.Share);
-		g.x2Diamond = Button("X2Diamond", t, g.X2Diamond_Click).gameObject;
+		g.rankText = Text("Text", Button("Rank", t, null, g.Rank_Click).transform);
+		g.menuButton = Button("Menu", t, null, g.Back);
+		g.replayButton = Button("Replay", t, null, g.Replay);
+		g.shareButton = Button("Share", t, null, g.Share);
+		g.x2Diamond = Button("X2Diamond", t, null, g.X2Diamond_Click).gameObject;
 		g.unlockSong = Obj("UnlockSong", t);
 		Transform u = g.unlockSong.transform;
 		g.unlockSongName = Text("Name", u);
 		g.unlockSongAuthor = Text("Author", u);
 		g.unlockSongDesc = Text("Desc", u);
-		g.unlockSongPlay = Button("Play", u, g.PlayNextSong).gameObject;
-		g.unlockVideo = Button("Video", u, g.UnlockNextSong).gameObject;
-		g.unlockPurchase = Button("Purchase", u, g.UnlockNextSong).gameObject;
-		g.unlockSongPrice = Text("Text", Button("Price", u, g.UnlockNextSong).transform);
+		g.unlockSongPlay = Button("Play", u, null, g.PlayNextSong).gameObject;
+		g.unlockVideo = Button("Video", u, null, g.UnlockNextSong).gameObject;
+		g.unlockPurchase = Button("Purchase", u, null, g.UnlockNextSong).gameObject;
+		g.unlockSongPrice = Text("Text", Button("Price", u, null, g.UnlockNextSong).transform);
 		return go;
 	}
 
@@ -248,65 +252,38 @@ public static class Theme1Scene
 	// Continue after a fall: style 1 counts down on an image, style 2 with an animation.
 	static GameObject ContinueUI(bool image)
 	{
-		GameObject go = Obj("ContinueUI", null, false);
+		GameObject go = Obj("ContinueUI", active: false);
 		ContinueUI c = go.AddComponent<ContinueUI>();
 		c.continueText = Text("ContinueText", go.transform);
 		c.countDownText = Text("CountDown", go.transform);
 		if (image) c.countDownImg = Image("CountDownImage", go.transform);
 		else c.anim = c.countDownText.gameObject.AddComponent<Animation>();
-		c.continueButton = Button("Video", go.transform, null);
-		c.continueButtonDiamond = Button("Diamond", go.transform, null);
-		c.cancelButton = Button("Cancel", go.transform, null);
+		c.continueButton = Button("Video", go.transform);
+		c.continueButtonDiamond = Button("Diamond", go.transform);
+		c.cancelButton = Button("Cancel", go.transform);
 		return go;
 	}
 
 	static GameObject UnlockNewSong()
 	{
-		GameObject go = Obj("UnlockNewSong", null);
-		UnlockNewSong p = go.AddComponent<UnlockNewSong>();
-		Transform w = Obj("Window", go.transform).transform;
+		UnlockNewSong p;
+		Transform w = Prefabs.Popup("UnlockNewSong", out p);
 		p.title = Text("Title", w);
 		p.itemName = Text("Name", w);
 		p.stt = Text("Stt", w);
-		Button("Play", w, p.PlayNext);
-		Button("Skip", w, p.Skip);
-		return go;
+		Button("Play", w, null, p.PlayNext);
+		Button("Skip", w, null, p.Skip);
+		return p.gameObject;
 	}
 
-	// Small builders
-	static GameObject Obj(string name, Transform parent, bool active = true)
+	static GameObject AchievementPopUp()
 	{
-		return global::Build.Obj(name, parent, active);
-	}
-
-	static T Add<T>(string name, Transform parent) where T : Component
-	{
-		return Obj(name, parent).AddComponent<T>();
-	}
-
-	static Text Text(string name, Transform parent, string text = "", bool active = true)
-	{
-		return global::Build.Text(name, parent, text, active);
-	}
-
-	static Image Image(string name, Transform parent, bool active = true)
-	{
-		return global::Build.Image(name, parent, active);
-	}
-
-	static Button Button(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-	{
-		return global::Build.Button(name, parent, null, onClick);
-	}
-
-	static void Box(GameObject go, Vector3 center, Vector3 size)
-	{
-		global::Build.Box(go, center, size);
-	}
-
-	static AnimationCurve Curve(params float[] tv)
-	{
-		return global::Build.Curve(tv);
+		AchievementPopUp p;
+		Transform w = Prefabs.Popup("AchievementPopUp", out p);
+		p.achievementName = Text("Name", w);
+		p.diamondText = Text("Diamond", w);
+		Button("Claim", w, null, p.Claim);
+		return p.gameObject;
 	}
 
 	static Material[] Mats(int n)

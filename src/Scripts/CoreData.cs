@@ -19,7 +19,7 @@ public class CoreData : MonoBehaviour {
 		}
 	}
 	void Start() {
-		diamonds = PlayerPrefs.GetInt("diamonds",0);
+		diamonds = PlayerPrefs.GetInt("diamonds", RemoteCfg.GetInt(RemoteCfg.Key.Diamond_Init));
 		RemoteFilesData.instance.onSongListLoaded += UpdateAchievement;
 	}
 	public void UpdateAchievement(){
