@@ -37,7 +37,7 @@ public static class Program
 		if (!EngineHost.HasQuit) EngineHost.Quit();
 	}
 
-	static bool Run(string[] a)
+	public static bool Run(string[] a)
 	{
 		switch (a[0])
 		{
@@ -96,7 +96,7 @@ public static class Program
 		best.Invoke(target, args);
 	}
 
-	static GameObject Find(string path)
+	public static GameObject Find(string path)
 	{
 		if (!path.Contains("#")) return EngineHost.Find(path);
 		string[] parts = path.TrimStart('/').Split('/');

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 
-// Base for tests: a fresh engine state with its own PERSISTENT_DATA_PATH folder.
+// Base for tests: a fresh engine state with its own PERSISTENT_DATA_PATH folder, and the host's commands.
 public abstract class FreshEngine : IDisposable
 {
 	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -12,11 +14,65 @@ public abstract class FreshEngine : IDisposable
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
 		EngineHost.Reset();
+		ResetGameStatics();
+	}
+
+	// Quits the game and starts a new run of the program on the same data folder.
+	protected static void Restart()
+	{
+		EngineHost.Quit();
+		EngineHost.Reset();
+		ResetGameStatics();
+	}
+
+	// A new run of the program: the game's static fields (singletons, flags, events) back to their first values.
+	static void ResetGameStatics()
+	{
+		foreach (Type type in typeof(CoreData).Assembly.GetTypes())
+		{
+			if (type.IsGenericTypeDefinition) continue;
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
+			if (type.TypeInitializer == null) continue;
+			// Reflection won't run a static constructor twice: call it from emitted code.
+			var rerun = new DynamicMethod("rerun", null, Type.EmptyTypes, type.Module, true);
+			ILGenerator il = rerun.GetILGenerator();
+			il.Emit(OpCodes.Call, type.TypeInitializer);
+			il.Emit(OpCodes.Ret);
+			((Action)rerun.CreateDelegate(typeof(Action)))();
+		}
 	}
 
 	public void Dispose()
 	{
 		EngineHost.Reset();
 		Directory.Delete(dataPath, true);
+	}
+
+	// Starts the game from Init as the host does; home: past the first launch, so it goes to Home.
+	protected static void Boot(bool home = true, float seconds = 10)
+	{
+		if (home) PlayerPrefs.SetInt("intro", 0);
+		Game.Register();
+		EngineHost.LoadScene("Init");
+		EngineHost.Run(seconds);
+	}
+
+	// One host command line (click, press, move, release, wait), as typed on the host's standard input.
+	protected static void Host(string command)
+	{
+		Program.Run(command.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+	}
+
+	protected static GameObject Find(string path)
+	{
+		return Program.Find(path);
+	}
+
+	// Runs game code on the loop (so its task continuations come back to the loop), then one frame.
+	protected static void Do(Action action)
+	{
+		EngineHost.Post(action);
+		EngineHost.Frame();
 	}
 }
