@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using Facebook.MiniJSON;
 using System.Reflection;
 using System.Reflection.Emit;
 using UnityEngine;
@@ -13,6 +15,7 @@ public abstract class FreshEngine : IDisposable
 	{
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
+		Environment.SetEnvironmentVariable("REMOTE_CONFIG", null);
 		EngineHost.Reset();
 		ResetGameStatics();
 	}
@@ -56,6 +59,17 @@ public abstract class FreshEngine : IDisposable
 		Game.Register();
 		EngineHost.LoadScene("Init");
 		EngineHost.Run(seconds);
+	}
+
+	// Remote Config for this test: the host's keys (the songs beside the host) and these.
+	protected void SetRemoteConfig(Dictionary<string, object> keys)
+	{
+		Game.Register();
+		var config = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Environment.GetEnvironmentVariable("REMOTE_CONFIG")));
+		foreach (KeyValuePair<string, object> key in keys) config[key.Key] = key.Value;
+		string file = Path.Combine(dataPath, "remote-config.json");
+		File.WriteAllText(file, Json.Serialize(config));
+		Environment.SetEnvironmentVariable("REMOTE_CONFIG", file);
 	}
 
 	// One host command line (click, press, move, release, wait), as typed on the host's standard input.
