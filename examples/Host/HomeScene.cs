@@ -24,10 +24,13 @@ public static class HomeScene
 		home.levelText = Text("Level", main);
 		home.bestScoreText = Text("Best", main);
 		Call(Label(Button("Play", main, ""), "PLAY"), home, "Play");
+		Call(Label(Button("Tips", main, ""), "TIPS"), home, "ShowTips", "1");
+		Call(Button("Event", main, "Event"), home, "Event_Click");
 		SongList(main);
 		LeaderBoard(main);
 
 		home.ballList = BallList(canvas);
+		home.themeList = ThemeList(home.ballList.transform);
 		home.contentTabs = new[] { main.gameObject, home.ballList.gameObject, Achievements(canvas), Settings(canvas) };
 
 		Transform bottom = Obj("Bottom", canvas).transform;
@@ -65,6 +68,7 @@ public static class HomeScene
 		top.emoList = new Sprite[0];
 		Call(Button("Shop", top.transform, "+"), top, "ShowShop");
 		Call(Button("FreeVideo", top.transform), top, "ShowFreeVideo");
+		Call(Label(Button("LeaderBoard", top.transform, ""), "LEADERBOARD"), top, "ShowLeaderBoard");
 	}
 
 	// The song list: item templates per state (SongList clones them into the content), the import buttons after them.
@@ -94,7 +98,7 @@ public static class HomeScene
 		list.localCfg = new SongItemCfg { color = Color.green };
 	}
 
-	// One song row: name; best score and stars (open), price (locked); its button runs SongItem.ItemClick.
+	// One song row: name; best score and stars (open), price (locked); its button runs SongItem.ItemClick, Preview ItemPlaySong.
 	static GameObject SongItem(string name, Transform parent, SONGTYPE type)
 	{
 		GameObject go = Obj(name, parent, false);
@@ -107,6 +111,14 @@ public static class HomeScene
 		s.star1 = Obj("Star1", go.transform, false);
 		s.star2 = Obj("Star2", go.transform, false);
 		s.star3 = Obj("Star3", go.transform, false);
+		// The preview disc: Play/Pause marks beside it, "Disk/Loading" while the preview loads.
+		s.diskAnim = Obj("Disk", go.transform).AddComponent<Animation>();
+		Obj("Loading", s.diskAnim.transform, false);
+		Obj("Play", go.transform);
+		Obj("Pause", go.transform, false);
+		Call(Button("Preview", go.transform), s, "ItemPlaySong");
+		// Open rows: your rank among friends for the song (shown once friends are loaded), opening its board.
+		if (type == SONGTYPE.OPEN) s.rankPanel = Call(Button("Rank", go.transform, "--"), s, "ShowBoard").gameObject;
 		string label = type == SONGTYPE.OPEN ? "PLAY" : type == SONGTYPE.VIDEO ? "FREE" : null;
 		Button b = Button("Button", go.transform, label);
 		if (label != null) Label(b, label);
@@ -142,6 +154,38 @@ public static class HomeScene
 		}
 		Call(Button("Close", bl.transform, "X"), bl, "Close");
 		return bl;
+	}
+
+	// Themes under the ball tab (ShowThemeList shows that tab too): items 300 apart in Content, Center marks the middle.
+	// An item (click: MapClicked): Select (selectedIcons), Use, Lock (lockedIcons) with Buy/Text (price) or Video.
+	static ThemeList ThemeList(Transform tab)
+	{
+		ThemeList tl = Add<ThemeList>("Themes", tab);
+		RectTransform view = Rect("Scroll View", tl.transform);
+		tl.scrollRect = view.gameObject.AddComponent<ScrollRect>();
+		tl.panel = Rect("Content", Rect("Viewport", view).transform);
+		tl.center = Rect("Center", tl.transform);
+		tl.bttn = new List<ThemeItem>();
+		for (int i = 0; i < 5; i++)
+		{
+			Button b = Call(Button("Theme" + (i + 1), tl.panel), tl, "MapClicked", i.ToString());
+			b.gameObject.AddComponent<RectTransform>().anchoredPosition = new Vector2(i * 300, 0);
+			ThemeItem t = b.gameObject.AddComponent<ThemeItem>();
+			t.id = i;
+			t.status = i == 0 ? THEME_STATUS.CURRENT : THEME_STATUS.LOCKED;
+			t.texts = new[] { Text("Name", b.transform, "Theme " + (i + 1)) };
+			t.images = new[] { b.GetComponent<Image>() };
+			t.selectedIcons = new[] { Obj("Select", b.transform, i == 0) };
+			Call(Button("Use", b.transform, "Use"), t, "SelectTheme", "True");
+			Transform lk = Obj("Lock", b.transform, i != 0).transform;
+			t.lockedIcons = new[] { lk.gameObject };
+			t.priceText = Text("Text", Call(Button("Buy", lk, null, null, i < 3), t, "PayDiamonds").transform, "300");
+			Call(Button("Video", lk, "Free", null, i >= 3), t, "PlayVideo");
+			tl.bttn.Add(t);
+		}
+		Call(Button("Prev", tl.transform, "<"), tl, "PrevBtn");
+		Call(Button("Next", tl.transform, ">"), tl, "NextBtn");
+		return tl;
 	}
 
 	static GameObject Achievements(Transform canvas)

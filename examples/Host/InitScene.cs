@@ -18,7 +18,8 @@ public static class InitScene
 		AdsManager ads = Add<AdsManager>("AdsManager", null);
 		ads.adn = ads.secondaryAdn = ads.gameObject.AddComponent<AdIronSource>();
 		ads.secondaryCountries = new List<string>();
-		ads.gameObject.AddComponent<AppsFlyerInit>();
+		((AdIronSource)ads.adn).androidAppKey = "host-ironsource-key";
+		ads.gameObject.AddComponent<AppsFlyerInit>().appsFlyerKey = "host-appsflyer-key";
 		Add<CoreUser>("CoreUser", null);
 		Add<FirebaseSDK>("FirebaseSDK", null);
 		Add<AnalyticHelper>("AnalyticHelper", null);

@@ -12,6 +12,16 @@ public static class Prefabs
 		Both("MessagePopup", MessagePopup);
 		Both("DailyGift", DailyGift);
 		Both("Tips", Tips);
+		Both("LeaderBoard", PrefabsLeaderboard.LeaderBoard);
+		Both("LanguageSelection", PrefabsSettings.LanguageSelection);
+		Both("Credit", PrefabsSettings.Credit);
+		Both("DevInfo", PrefabsSettings.DevInfo);
+		Both("EasterEvent", PrefabsSettings.EasterEvent);
+		Both("Shop", PrefabsShop.Shop);
+		Both("FileSelector", PrefabsLocalSongs.FileSelector);
+		Both("SongDetails", PrefabsLocalSongs.SongDetails);
+		Both("RateUs", PrefabsShop.RateUs);
+		Both("FreeVideo", PrefabsGifts.FreeVideo);
 	}
 
 	public static void Both(string name, Func<GameObject> build)

@@ -17,6 +17,13 @@ public static class Theme1Scene
 		// reached on the results (GameCompletedUI: score, revive, retry).
 		Prefabs.Both("UnlockNewSong", UnlockNewSong);
 		Prefabs.Both("AchievementPopUp", AchievementPopUp);
+		// The balls' materials (Util.GetBallMaterial: BallMaterials/<n>, BallMaterials1/<n> with the new art), blank.
+		for (int n = 1; n <= HomeScene.BallCount; n++)
+		{
+			Material m = new Material { name = n.ToString() };
+			EngineHost.RegisterAsset("BallMaterials/" + n, m);
+			EngineHost.RegisterAsset("BallMaterials1/" + n, m);
+		}
 	}
 
 	static void BuildScene()
@@ -271,8 +278,8 @@ public static class Theme1Scene
 		p.title = Text("Title", w);
 		p.itemName = Text("Name", w);
 		p.stt = Text("Stt", w);
-		Button("Play", w, null, p.PlayNext);
-		Button("Skip", w, null, p.Skip);
+		Call(Button("Play", w), p, "PlayNext");
+		Call(Button("Skip", w), p, "Skip");
 		return p.gameObject;
 	}
 
@@ -282,7 +289,7 @@ public static class Theme1Scene
 		Transform w = Prefabs.Popup("AchievementPopUp", out p);
 		p.achievementName = Text("Name", w);
 		p.diamondText = Text("Diamond", w);
-		Button("Claim", w, null, p.Claim);
+		Call(Button("Claim", w), p, "Claim");
 		return p.gameObject;
 	}
 

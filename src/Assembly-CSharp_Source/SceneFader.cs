@@ -184,13 +184,12 @@ public class SceneFader : MonoBehaviour {
                 yield return null;
             }
             SuperpoweredSDK.instance.UpdateMusicLength();
+            CoreData.SetCurrentSong(song);
             RemoteFilesData.instance.LoadCurrentNoteData();
             if (newData) {
                 async = SceneManager.LoadSceneAsync(scene);
             }
         }
-        if (song != null)
-            CoreData.SetCurrentSong(song);
 
         async.allowSceneActivation = true;
     }

@@ -19,6 +19,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Engine.Reset();
+			Resources.assets.Clear();
 			Input.Reset();
 			OpenedUrls.Clear();
 			SceneManager.Reset();
@@ -30,6 +31,7 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build) => Engine.scenes[name] = build;
 		public static void RegisterPrefab(string path, Func<GameObject> build) => Engine.prefabBuilders[path] = build;
+		public static void RegisterAsset(string path, Object asset) => Resources.assets[path] = asset;
 		public static void LoadScene(string name) => SceneManager.LoadScene(name);
 
 		public static void Frame() => Engine.Frame();

@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Resources and TextAsset (Unity engine): prefabs the host registered under a path, else text
-// files from <dataPath>/Resources/<path>.*; other art is absent (null).
+// Stand-in for UnityEngine.Resources and TextAsset (Unity engine): prefabs and assets (materials) the host registered
+// under a path, else text files from <dataPath>/Resources/<path>.*; other art is absent (null).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
@@ -19,11 +20,13 @@ namespace UnityEngine
 
 	public static class Resources
 	{
+		internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
 		static Object Load(string path, Type type)
 		{
+			if (assets.TryGetValue(path, out Object asset)) return type.IsInstanceOfType(asset) ? asset : null;
 			var prefab = Engine.LoadPrefab(path);
 			if (prefab != null)
 				return type.IsAssignableFrom(typeof(GameObject)) ? prefab : typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : null;

@@ -57,11 +57,35 @@ public class ThemeItem : MonoBehaviour
 
     public void SelectTheme(bool sound = true)
     {
-
+        for (int i = 0; i < ThemeList.instance.bttn.Count; i++)
+        {
+            ThemeList.instance.bttn[i].UnSelect();
+        }
+        for (int i = 0; i < selectedIcons.Length; i++)
+        {
+            if (selectedIcons[i] != null)
+            {
+                selectedIcons[i].SetActive(true);
+            }
+        }
+        status = THEME_STATUS.CURRENT;
+        if (sound) SoundManager.instance.PlaySelect();
+        PlayerPrefs.SetInt("selected_theme", id);
     }
 
     public void PayDiamonds()
     {
+        int price = int.Parse(priceText.text);
+        if (CoreData.instance.GetDiamonds() >= price)
+        {
+            TopBar.instance.UpdateDiamond(-price, Income_Type.NONE);
+            UnlockTheme();
+            SelectTheme();
+        }
+        else
+        {
+            Util.ShowNeedMore(price - CoreData.instance.GetDiamonds());
+        }
     }
     public void PlayVideo()
     {

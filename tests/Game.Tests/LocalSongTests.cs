@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using NAudio.Midi;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Local songs: an mp3 imported from the device storage (EXTERNAL_STORAGE), listed, kept in songlocal.csv, removed.
+public class LocalSongTests : FreshEngine
+{
+	const string List = "Canvas/Home/SongList/Scroll View/Viewport/Content/";
+	const string Selector = "Canvas/FileSelector(Clone)/";
+	const string Items = Selector + "Scroll View/Viewport/Content/";
+
+	// Storage folders sd0.. under the test's folder, each with an mp3 and an empty sub-folder.
+	string[] Storage(int count)
+	{
+		string[] dirs = new string[count];
+		for (int i = 0; i < count; i++)
+		{
+			dirs[i] = Path.Combine(dataPath, "sd" + i);
+			Directory.CreateDirectory(Path.Combine(dirs[i], "Sub"));
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "Songs", "Morning_Run.mp3"), Path.Combine(dirs[i], "My-Road_Song.mp3"));
+		}
+		Environment.SetEnvironmentVariable("EXTERNAL_STORAGE", string.Join(Path.PathSeparator, dirs));
+		return dirs;
+	}
+
+	// The file selector's rows in list order.
+	static string[] Titles()
+	{
+		return Find(Items.TrimEnd('/')).GetComponentsInChildren<FileSelectorItem>().Where(i => i.gameObject.activeSelf).Select(i => i.title.text).ToArray();
+	}
+
+	static string Text(string path)
+	{
+		return Find(path).GetComponent<Text>().text;
+	}
+
+	// A MIDI file of two notes.
+	static byte[] Midi()
+	{
+		MidiEventCollection events = new MidiEventCollection(1, 480);
+		events.AddTrack();
+		events.AddTrack();
+		events.AddEvent(new TempoEvent(500000, 0), 0);
+		events.AddEvent(new NoteOnEvent(0, 1, 60, 100, 100), 1);
+		events.AddEvent(new NoteOnEvent(480, 1, 62, 100, 100), 1);
+		for (int track = 0; track < 2; track++)
+			events.AddEvent(new MetaEvent(MetaEventType.EndTrack, 0, 1000), track);
+		events.PrepareForExport();
+		MemoryStream stream = new MemoryStream();
+		MidiFile.Export(stream, events);
+		return stream.ToArray();
+	}
+
+	[Fact]
+	public void ImportedSongIsListedKeptSurvivesANewRunAndRemoveTakesItAway()
+	{
+		string sd = Storage(1)[0];
+		string mp3 = Path.Combine(sd, "My-Road_Song.mp3");
+		File.WriteAllBytes(Path.Combine(sd, "My-Road_Song.bin"), Midi());
+		Boot();
+		Host("click " + List + "Button1");
+		Host("wait 1");
+		Assert.Equal(new[] { "Sub", "My Road Song" }, Titles());
+		Directory.Delete(Path.Combine(sd, "Sub"));
+		Host("click " + Items + "ItemFolder(Clone)");
+		Assert.Equal("Can't open the folder: " + Path.Combine(sd, "Sub"), Text("Canvas/MessagePopup(Clone)/Window/Message"));
+		Host("click " + Selector + "Window/Up");
+		Host("wait 1");
+		Assert.Equal(new[] { "My Road Song" }, Titles());
+
+		Host("click " + Items + "ItemFile(Clone)");
+		Assert.Equal("Import this song?\n<color='#00F8FE'>My Road Song</color>", Text(Selector + "Window/Confirm/Text"));
+		Host("click " + Selector + "Window/Confirm/Buttons/Yes");
+		Host("wait 5");
+		Assert.Equal("Theme1", EngineHost.ActiveSceneName);
+		Assert.Equal(mp3, CoreData.instance.GetCurrentSong().path);
+		Assert.Equal(new[] { 60, 62 }, RemoteFilesData.instance.noteDatas.Select(n => n.note));
+		Assert.False(Configuration.FreeAddSongIsOn());
+		string csv = Path.Combine(dataPath, "songlocal.csv");
+		Assert.Contains(Util.Base64Encode(mp3) + "," + Util.Base64Encode("My Road Song") + ",", File.ReadAllText(csv));
+
+		PlayerPrefs.SetInt("bestscore" + mp3, 50);
+		Restart();
+		Boot();
+		Assert.Equal("My Road Song", Text(List + "LocalItem(Clone)/Name"));
+		Assert.True(Find(List + "Button2").activeSelf);
+		Host("click " + List + "LocalItem(Clone)/Details");
+		Assert.Equal("My Road Song", Text("Canvas/SongDetails(Clone)/Window/Title"));
+		Host("click Canvas/SongDetails(Clone)/Window/Remove");
+		Host("wait 1");
+		Assert.Null(Find(List + "LocalItem(Clone)"));
+		Assert.Null(Find("Canvas/SongDetails(Clone)"));
+		Assert.DoesNotContain(Util.Base64Encode(mp3), File.ReadAllText(csv));
+		Assert.False(PlayerPrefs.HasKey("bestscore" + mp3));
+	}
+
+	[Fact]
+	public void LoadSongLocalDecodesBase64PathsOpensNumbersAndRaisesLowBpm()
+	{
+		string b = Util.Base64Encode("/music/b.mp3"), a = Util.Base64Encode("/music/a.mp3");
+		File.WriteAllText(Path.Combine(dataPath, "songlocal.csv"), "Path,Name,BMP,StartTime,Diamonds,Type,MP3 version\n"
+			+ b + "," + Util.Base64Encode("Song B") + ",30,0.5,0,LOCK,0\n"
+			+ "plain.mp3,Plain,120,0,0,OPEN,0\n"
+			+ a + "," + Util.Base64Encode("Song A") + ",128,0,0,VIDEO,0");
+		new GameObject("Data").AddComponent<RemoteFilesData>().LoadSongLocal();
+		Dictionary<string, Item> songs = RemoteFilesData.instance.localSongList;
+		Assert.Equal(new[] { "/music/b.mp3", "/music/a.mp3" }, songs.Keys);
+		Assert.Equal(new[] { "Song B", "Song A" }, songs.Values.Select(s => s.name));
+		Assert.Equal(new[] { 1, 2 }, songs.Values.Select(s => s.stt));
+		Assert.Equal(new[] { 100f, 128f }, songs.Values.Select(s => s.bmp));
+		Assert.All(songs.Values, s => Assert.Equal("OPEN", s.type));
+	}
+
+	[Theory]
+	[InlineData("My-Road_Song,remix.mp3", "My Road Song remix")]
+	[InlineData("LOUD.MP3", "LOUD")]
+	[InlineData("A_very_long_file_name_of_a_song.mp3", "A very long file name ...")]
+	public void FileNameToTitleDropsTheExtensionSpacesSeparatorsAndShortens(string file, string title)
+	{
+		Assert.Equal(title, Util.FileNameToTitle(file));
+	}
+
+	// From a sub-folder, Up reaches the storage root: one storage lists its content, several list the storages.
+	[Theory]
+	[InlineData(1, new[] { "Sub", "My Road Song" })]
+	[InlineData(2, new[] { "Storage 0", "Storage 1" })]
+	public void UpAtTheStorageRootGoesToTheStorageList(int storages, string[] titles)
+	{
+		string[] sd = Storage(storages);
+		PlayerPrefs.SetString("CurrentFolder", Path.Combine(sd[0], "Sub"));
+		Boot();
+		Host("click " + List + "Button1");
+		Host("wait 1");
+		Assert.Empty(Titles());
+		for (int i = 0; i < 2; i++)
+		{
+			Host("click " + Selector.TrimEnd('/') + " FileSelector.Up_Click");
+			Host("wait 1");
+			Assert.Equal(titles, Titles());
+			Assert.False(Find(Selector + "Window/Up").activeSelf);
+		}
+	}
+}
