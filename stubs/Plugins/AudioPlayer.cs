@@ -7,6 +7,8 @@ public static class AudioPlayer
 	static readonly HashSet<string> loaded = new HashSet<string>();
 	static bool paused;
 
+	static AudioPlayer() { EngineHost.OnReset += () => { loaded.Clear(); paused = false; }; }
+
 	public static void Load(string name) { loaded.Add(name); }
 	public static void EndLoad() { }
 	public static void Play(int channel, string name, float volume, bool loop, float pitch)

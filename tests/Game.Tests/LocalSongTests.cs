@@ -99,6 +99,31 @@ public class LocalSongTests : FreshEngine
 		Assert.False(PlayerPrefs.HasKey("bestscore" + mp3));
 	}
 
+	// The import for Price_Upload_Song (100) diamonds: paid on Yes, or the shop asks for the diamonds missing.
+	[Theory]
+	[InlineData(130, null, 30)]
+	[InlineData(15, "You need 85 more diamonds", 15)]
+	public void ImportForDiamondsPaysThePriceOrOpensTheShop(int diamonds, string shopTitle, int left)
+	{
+		Storage(1);
+		PlayerPrefs.SetInt("diamonds", diamonds);
+		Boot();
+		Host("click Canvas/Home/SongList SongList.UploadButton_Click 3");
+		Host("wait 1");
+		if (shopTitle != null)
+		{
+			Assert.Equal(shopTitle, Text("Canvas/Shop(Clone)/Window/Title"));
+			Assert.Null(Find(Selector.TrimEnd('/')));
+		}
+		else
+		{
+			Host("click " + Items + "ItemFile(Clone)");
+			Host("click " + Selector + "Window/Confirm/Buttons/Yes");
+		}
+		Assert.Equal(left, CoreData.instance.GetDiamonds());
+		Assert.True(Configuration.FreeAddSongIsOn());
+	}
+
 	[Fact]
 	public void LoadSongLocalDecodesBase64PathsOpensNumbersAndRaisesLowBpm()
 	{

@@ -57,7 +57,7 @@ public class AdsManager : MonoBehaviour {
 			return;
 		}
 		bool isAvailable = adn.isAdVideoAvailable();
-		AnalyticHelper.videoads(Click_Show.request, rewardType);
+		AnalyticHelper.videoads(Click_Show.request, type);
 		if(isAvailable == true) {
 			ToggleGameActivities(true);
 			adn.showAdVideo();
