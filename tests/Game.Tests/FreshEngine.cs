@@ -15,7 +15,8 @@ public abstract class FreshEngine : IDisposable
 	{
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
-		Environment.SetEnvironmentVariable("REMOTE_CONFIG", null);
+		foreach (string setting in new[] { "REMOTE_CONFIG", "EXTERNAL_STORAGE", "FACEBOOK_USER_ID", "FACEBOOK_USER_NAME", "FACEBOOK_FRIENDS" })
+			Environment.SetEnvironmentVariable(setting, null);
 		EngineHost.Reset();
 		ResetGameStatics();
 	}

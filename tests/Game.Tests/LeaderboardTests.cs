@@ -9,10 +9,9 @@ using UnityEngine.UI;
 using Xunit;
 
 // Leaderboard and account: Facebook login, the Firebase profile, friends and global boards, scores, backup and restore.
-public class LeaderboardTests : FreshEngine, IDisposable
+public class LeaderboardTests : FreshEngine
 {
 	const string Board = "Canvas/LeaderBoard(Clone)/";
-	readonly Dictionary<string, string> savedEnv = new Dictionary<string, string>();
 
 	public LeaderboardTests()
 	{
@@ -21,16 +20,9 @@ public class LeaderboardTests : FreshEngine, IDisposable
 		Env("FACEBOOK_FRIENDS", "201,203,204,999");
 	}
 
-	void Env(string name, string value)
+	static void Env(string name, string value)
 	{
-		savedEnv[name] = Environment.GetEnvironmentVariable(name);
 		Environment.SetEnvironmentVariable(name, value);
-	}
-
-	void IDisposable.Dispose()
-	{
-		foreach (var p in savedEnv) Environment.SetEnvironmentVariable(p.Key, p.Value);
-		Dispose();
 	}
 
 	// Users (id, fbId or null, name, score on the board, "Total" unless named) as the game writes them: Users, Links, LeaderBoards.

@@ -13,12 +13,6 @@ public class SongListTests : FreshEngine
 {
 	const string List = "Canvas/Home/SongList/Scroll View/Viewport/Content/";
 
-	// Each test points Remote Config at the host's songs again (another test may have left its own file).
-	public SongListTests()
-	{
-		Environment.SetEnvironmentVariable("REMOTE_CONFIG", null);
-	}
-
 	static SongItem Row(string song)
 	{
 		return SongList.instance.items[song].GetComponent<SongItem>();
