@@ -8,48 +8,6 @@ using Xunit;
 
 public class GameplayTests : FreshEngine
 {
-	static string TextAt(string path)
-	{
-		GameObject go = Find(path);
-		return go != null && go.activeInHierarchy ? go.GetComponent<Text>().text : null;
-	}
-
-	// From Home, Play loads Theme1 with the tap-to-start panel up.
-	static void OpenGame(bool autoplay = false)
-	{
-		PlayerPrefs.SetInt("isAutoPlay", autoplay ? 1 : 0);
-		Boot(home: true);
-		Host("click Canvas/Home/Play");
-		EngineHost.Run(5);
-		Assert.Equal("Theme1", EngineHost.ActiveSceneName);
-	}
-
-	// A player holding the pointer and dragging the ball to the next block's centre + offset, until it lands on
-	// that many more blocks (or the game stops); returns the score each landing gave.
-	static List<int> Steer(float offset, int landings)
-	{
-		if (!Input.GetMouseButton(0)) Host("press 360 640");
-		var gains = new List<int>();
-		GameController gc = GameController.c;
-		int target = Ball.b.hitCount + landings;
-		for (int f = 0; f < 120 * (landings + 1) && gc.game && Ball.b.hitCount < target; f++)
-		{
-			Physics2 ph = Ball.b.ph;
-			if (ph.allowForward)
-			{
-				Block next = null;
-				foreach (Block b in Spawner.s.blockList)
-					if (b.transform.position.y > ph.cameraFollowPosition.y + 4 && (next == null || b.transform.position.y < next.transform.position.y)) next = b;
-				float x = next.transform.position.x + offset - gc.centerX;
-				EngineHost.PointerMove(gc.mousePos.x + x * Screen.width / RemoteCfg.GetFloat(RemoteCfg.Key.FingerSpeed), 640);
-			}
-			int score = gc.GetScore();
-			EngineHost.Frame();
-			if (gc.GetScore() > score) gains.Add(gc.GetScore() - score);
-		}
-		return gains;
-	}
-
 	[Fact]
 	public void AutoplayPlaysTheFirstLevelThroughAndTheNextLevelStarts()
 	{

@@ -11,7 +11,6 @@ public class GiftAchievementTests : FreshEngine
 	const string Free = "Canvas/FreeVideo(Clone)/";
 
 	static int Diamonds() => CoreData.instance.GetDiamonds();
-	static string TextAt(string path) => Find(path).GetComponent<Text>().text;
 
 	[Fact]
 	public void DailyGiftOnceADayAndAReachedAchievementIsClaimedFromTheList()

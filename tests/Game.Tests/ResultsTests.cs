@@ -5,42 +5,6 @@ using Xunit;
 
 public class ResultsTests : FreshEngine
 {
-	static string TextAt(string path)
-	{
-		GameObject go = Find(path);
-		return go != null && go.activeInHierarchy ? go.GetComponent<Text>().text : null;
-	}
-
-	static void OpenGame()
-	{
-		PlayerPrefs.SetInt("isAutoPlay", 0);
-		Boot(home: true);
-		Host("click Canvas/Home/Play");
-		EngineHost.Run(5);
-		Assert.Equal("Theme1", EngineHost.ActiveSceneName);
-	}
-
-	// Drags the ball to the next block's centre + offset until it lands on that many more blocks (or the game stops).
-	static void Steer(float offset, int landings)
-	{
-		if (!Input.GetMouseButton(0)) Host("press 360 640");
-		GameController gc = GameController.c;
-		int target = Ball.b.hitCount + landings;
-		for (int f = 0; f < 120 * (landings + 1) && gc.game && Ball.b.hitCount < target; f++)
-		{
-			Physics2 ph = Ball.b.ph;
-			if (ph.allowForward)
-			{
-				Block next = null;
-				foreach (Block b in Spawner.s.blockList)
-					if (b.transform.position.y > ph.cameraFollowPosition.y + 4 && (next == null || b.transform.position.y < next.transform.position.y)) next = b;
-				float x = next.transform.position.x + offset - gc.centerX;
-				EngineHost.PointerMove(gc.mousePos.x + x * Screen.width / RemoteCfg.GetFloat(RemoteCfg.Key.FingerSpeed), 640);
-			}
-			EngineHost.Frame();
-		}
-	}
-
 	// The job: a fall with continues left opens the continue screen; paying 50 diamonds drops the ball back and the play
 	// (score, music) goes on; the next fall's count-down runs out into the results, which save the best score.
 	[Fact]

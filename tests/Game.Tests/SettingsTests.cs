@@ -9,11 +9,6 @@ public class SettingsTests : FreshEngine
 {
 	const string Content = "Canvas/Settings/Scroll View/Viewport/Content";
 
-	static string TextAt(string path)
-	{
-		return Find(path).GetComponent<Text>().text;
-	}
-
 	// What the game writes to standard output (effects played: "[AudioPlayer] play ...") while the commands run.
 	static string Output(params string[] commands)
 	{

@@ -12,7 +12,6 @@ public class ShopAdsTests : FreshEngine
 	const string ShopWindow = "Canvas/Shop(Clone)/Window/";
 
 	static int Diamonds() => CoreData.instance.GetDiamonds();
-	static string TextAt(string path) => Find(path).GetComponent<Text>().text;
 	static int Shown(string adEvent) => FirebaseAnalytics.LoggedEvents.Count(e => e.Name == adEvent);
 
 	[Fact]
