@@ -1,5 +1,4 @@
 // Host: small helpers to build scene and prefab objects in code (engine scenes are not files here).
-using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -20,12 +19,7 @@ public static class Build
 		return Obj(name, parent != null ? parent.transform : null, active);
 	}
 
-	public static T Add<T>(GameObject go) where T : Component
-	{
-		return go.AddComponent<T>();
-	}
-
-	// A new object holding a T (its only script), e.g. Add<SongList>("SongList", home).
+	// A new object holding a T, e.g. Add<SongList>("SongList", home).
 	public static T Add<T>(string name, Transform parent, bool active = true) where T : Component
 	{
 		return Obj(name, parent, active).AddComponent<T>();
@@ -35,6 +29,14 @@ public static class Build
 	public static RectTransform Rect(string name, Transform parent, bool active = true)
 	{
 		return Obj(name, parent, active).AddComponent<RectTransform>();
+	}
+
+	// A list's "Scroll View" (Util.UpdateBannerContent moves it above the banner) and its content (the container).
+	public static RectTransform ScrollView(Transform list)
+	{
+		RectTransform view = Rect("Scroll View", list);
+		view.gameObject.AddComponent<ScrollRect>();
+		return Rect("Content", Obj("Viewport", view).transform);
 	}
 
 	public static Text Text(string name, Transform parent, string text = "", bool active = true)
@@ -88,12 +90,6 @@ public static class Build
 		c.center = center;
 		c.size = size;
 		return c;
-	}
-
-	public static GameObject Tagged(GameObject go, string tag)
-	{
-		go.tag = tag;
-		return go;
 	}
 
 	// A curve from (0,0) to (1,1) (or the keys given as time,value pairs).

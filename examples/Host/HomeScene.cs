@@ -46,15 +46,6 @@ public static class HomeScene
 		home.adminButton = Call(Button("Admin", canvas, "Admin", null, false), home, "AdminButton_click").gameObject;
 	}
 
-
-	// A list's "Scroll View" (Util.UpdateBannerContent moves it above the banner) and its content (the container).
-	static RectTransform ScrollView(Transform list)
-	{
-		RectTransform view = Rect("Scroll View", list);
-		view.gameObject.AddComponent<ScrollRect>();
-		return Rect("Content", Obj("Viewport", view).transform);
-	}
-
 	static void TopBar(Transform canvas)
 	{
 		TopBar top = Add<TopBar>("TopBar", canvas);
@@ -112,7 +103,7 @@ public static class HomeScene
 		s.star2 = Obj("Star2", go.transform, false);
 		s.star3 = Obj("Star3", go.transform, false);
 		// The preview disc: Play/Pause marks beside it, "Disk/Loading" while the preview loads.
-		s.diskAnim = Obj("Disk", go.transform).AddComponent<Animation>();
+		s.diskAnim = Add<Animation>("Disk", go.transform);
 		Obj("Loading", s.diskAnim.transform, false);
 		Obj("Play", go.transform);
 		Obj("Pause", go.transform, false);

@@ -1,7 +1,6 @@
 // Host: the first scene, Init: the managers kept across scenes (DontDestroyOnLoad) and the loading script.
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using static Build;
 
 public static class InitScene

@@ -39,7 +39,6 @@ public static class Prefabs
 		return Obj("Window", popup.transform).transform;
 	}
 
-
 	static GameObject MessagePopup()
 	{
 		Transform w = Popup("MessagePopup", out MessagePopup p);
@@ -70,7 +69,7 @@ public static class Prefabs
 		}
 		g.diamonEffect = Obj("Effect", w, false);
 		g.ballPreview = Image("BallPreview", w, false).gameObject;
-		Obj("Effect", g.ballPreview.transform).AddComponent<ParticleSystem>();
+		Add<ParticleSystem>("Effect", g.ballPreview.transform);
 		g.countDownText = Text("Time", Obj("NextGift", w, false).transform);
 		Label(Text("Title", g.countDownText.transform.parent), "NEXT_GIFT_IN");
 		g.claimBtn = Call(Label(Button("Claim", w, ""), "CLAIM"), g, "Claim").gameObject;

@@ -15,9 +15,7 @@ public static class PrefabsGifts
 		ItweenShakeEffect shake = hourly.gameObject.AddComponent<ItweenShakeEffect>();
 		shake.giftImg = hourly.diamondPreview.GetComponent<Image>();
 		shake.text = hourly.text;
-		RectTransform view = Rect("Scroll View", f.transform);
-		view.gameObject.AddComponent<ScrollRect>();
-		f.container = Rect("Content", Obj("Viewport", view).transform);
+		f.container = ScrollView(f.transform);
 		f.button = Item("Item", f.container, false).gameObject;
 		Call(Button("Close", w, "X"), f, "Close");
 		return f.gameObject;

@@ -19,9 +19,7 @@ public static class PrefabsLeaderboard
 		b.boardItemMe = Row("Me", w, false);
 		Call(Label(Button("Close", w, ""), "CLOSE"), b, "Close");
 		// Util.UpdateBannerContent looks for the "Scroll View" on the popup's root.
-		RectTransform view = Rect("Scroll View", b.transform);
-		view.gameObject.AddComponent<ScrollRect>();
-		b.container = Rect("Content", Obj("Viewport", view).transform);
+		b.container = ScrollView(b.transform);
 		b.boardItem = Row("BoardItem", b.container, true);
 		return b.gameObject;
 	}

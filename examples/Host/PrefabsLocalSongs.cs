@@ -1,5 +1,4 @@
 // Host: the local-song popups (FileSelector with its file and folder items, SongDetails), built in code like Prefabs.cs.
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 using static Build;
@@ -11,9 +10,7 @@ public static class PrefabsLocalSongs
 	public static GameObject FileSelector()
 	{
 		Transform w = Prefabs.Popup("FileSelector", out FileSelector f);
-		RectTransform view = Rect("Scroll View", f.transform);
-		view.gameObject.AddComponent<ScrollRect>();
-		f.container = Rect("Content", Obj("Viewport", view).transform);
+		f.container = ScrollView(f.transform);
 		f.itemFile = Item("ItemFile", f.container);
 		f.itemFolder = Item("ItemFolder", f.container);
 		f.upButton = Call(Button("Up", w, "Up", null, false), f, "Up_Click").gameObject;

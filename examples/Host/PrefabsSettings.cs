@@ -1,5 +1,4 @@
 // Host: the popups of the settings tab and the admin panel: LanguageSelection, Credit, DevInfo, and Home's EasterEvent.
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 using static Build;

@@ -40,11 +40,11 @@ public static class Theme1Scene
 		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();
 		cam.transform.localPosition = new Vector3(0, 6, -20);
-		SpriteRenderer glow = Obj("GlowEffect", follow.transform, false).AddComponent<SpriteRenderer>();
-		Obj("Glow", glow.transform).AddComponent<SpriteRenderer>();
+		SpriteRenderer glow = Add<SpriteRenderer>("GlowEffect", follow.transform, false);
+		Add<SpriteRenderer>("Glow", glow.transform);
 		GameObject explosion = Obj("BoostExplosion", follow.transform, false);
-		Obj("Sphere0", explosion.transform).AddComponent<SpriteRenderer>();
-		Obj("Sphere1", explosion.transform).AddComponent<SpriteRenderer>();
+		Add<SpriteRenderer>("Sphere0", explosion.transform);
+		Add<SpriteRenderer>("Sphere1", explosion.transform);
 		GameObject collector = Obj("Collector", follow.transform);
 		collector.AddComponent<Colletor>();
 		Box(collector, new Vector3(0, -14, 0), new Vector3(200, 6, 10));
@@ -58,10 +58,10 @@ public static class Theme1Scene
 		Ball ball = ballGo.AddComponent<Ball>();
 		ball.ph = ph;
 		Box(ballGo, Vector3.zero, new Vector3(1, 1, 24));
-		Obj("Sphere", ballGo.transform).AddComponent<MeshRenderer>();
-		ball.hexagon = Obj("Hexagon", ballGo.transform).AddComponent<SpriteRenderer>();
-		ball.playerFlyScore = Obj("FlyScore", ballGo.transform).AddComponent<ParticleSystem>();
-		ph.trail = Obj("Trail", ballGo.transform).AddComponent<TrailRenderer>();
+		Add<MeshRenderer>("Sphere", ballGo.transform);
+		ball.hexagon = Add<SpriteRenderer>("Hexagon", ballGo.transform);
+		ball.playerFlyScore = Add<ParticleSystem>("FlyScore", ballGo.transform);
+		ph.trail = Add<TrailRenderer>("Trail", ballGo.transform);
 		ph.flyCurve = Curve(0, 0, 1, 1);
 		GameObject road = Obj("BoostRoad", active: false);
 		for (int i = 0; i < 10; i++)
@@ -96,19 +96,19 @@ public static class Theme1Scene
 
 		// Background effects (Ball.listLine, listBoostLine) and the skin manager.
 		Transform bg = Obj("BackgroundCanvas").transform;
-		ball.listLine = new List<BackgroundLine> { Obj("BackgroundLine", bg).AddComponent<BackgroundLine>() };
-		ball.listBoostLine = new List<BackgroundBoost> { Obj("BackgroundBoost", bg).AddComponent<BackgroundBoost>() };
+		ball.listLine = new List<BackgroundLine> { Add<BackgroundLine>("BackgroundLine", bg) };
+		ball.listBoostLine = new List<BackgroundBoost> { Add<BackgroundBoost>("BackgroundBoost", bg) };
 		foreach (Component c in new Component[] { ball.listLine[0], ball.listBoostLine[0] })
 		{
 			c.gameObject.AddComponent<RectTransform>();
 			c.gameObject.AddComponent<Image>();
 		}
 		BGManager bgm = Add<BGManager>("BGManager", null);
-		bgm.renderers = new Renderer[] { Obj("Background", bgm.transform).AddComponent<MeshRenderer>() };
+		bgm.renderers = new Renderer[] { Add<MeshRenderer>("Background", bgm.transform) };
 		bgm.renderers[0].sharedMaterials = Mats(1);
 		bgm.skinColors = new Color[sp.colorSet.Length];
 		for (int i = 0; i < sp.colorSet.Length; i++) bgm.skinColors[i] = sp.colorSet[i].background;
-		bgm.crowd = Obj("Crowd", bgm.transform).AddComponent<ParticleSystem>();
+		bgm.crowd = Add<ParticleSystem>("Crowd", bgm.transform);
 
 		// UI
 		Transform canvas = Obj("Canvas").transform;
@@ -117,11 +117,11 @@ public static class Theme1Scene
 		gc.overlay = Image("Overlay", canvas, false);
 
 		// GameUI has no rect: it takes a press anywhere on the screen.
-		GameUI gameUI = Obj("GameUI", canvas).AddComponent<GameUI>();
+		GameUI gameUI = Add<GameUI>("GameUI", canvas);
 		gameUI.gameObject.AddComponent<Image>();
-		HandEffect hand = gameUI.handEffect = Obj("Hand", gameUI.transform).AddComponent<HandEffect>();
-		hand.left = Obj("Left", hand.transform).AddComponent<ParticleSystem>();
-		hand.right = Obj("Right", hand.transform).AddComponent<ParticleSystem>();
+		HandEffect hand = gameUI.handEffect = Add<HandEffect>("Hand", gameUI.transform);
+		hand.left = Add<ParticleSystem>("Left", hand.transform);
+		hand.right = Add<ParticleSystem>("Right", hand.transform);
 		Text("TapToStart", gameUI.transform, "TAP TO START");
 		ui.gameui = gameUI.gameObject;
 
@@ -137,15 +137,15 @@ public static class Theme1Scene
 		Block b = go.AddComponent<Block>();
 		b.curve = Curve(0, 0, 0.6f, -0.5f, 1, 0);
 		b.curve_moving = Curve(0, -1, 1, 1);
-		Obj("Shadow", go.transform, false).AddComponent<SpriteRenderer>();
+		Add<SpriteRenderer>("Shadow", go.transform, false);
 		GameObject sq = Obj("Square", go.transform);
 		sq.tag = "Block";
 		sq.AddComponent<Animation>();
 		Box(sq, new Vector3(0, -0.75f, 0), new Vector3(3, 1.5f, 3));
 		Obj("SpriteMask", sq.transform);
-		Obj("Clylinder", sq.transform).AddComponent<MeshRenderer>().sharedMaterials = Mats(3);
+		Add<MeshRenderer>("Clylinder", sq.transform).sharedMaterials = Mats(3);
 		GameObject sub = Obj("ClylinderSub", sq.transform, false);
-		Obj("Model", sub.transform).AddComponent<MeshRenderer>().sharedMaterials = Mats(3);
+		Add<MeshRenderer>("Model", sub.transform).sharedMaterials = Mats(3);
 
 		GameObject lbGo = Obj("LineBreak", go.transform, false);
 		LineBreak lb = lbGo.AddComponent<LineBreak>();
@@ -154,8 +154,8 @@ public static class Theme1Scene
 		lb.textmesh = lb.textObj.AddComponent<TextMesh>();
 		lb.lineObj = Obj("Line", lbGo.transform);
 
-		Obj("PS-Hit", go.transform, false).AddComponent<ParticleSystem>();
-		ParticleSystem brust = Obj("Brust", go.transform, false).AddComponent<ParticleSystem>();
+		Add<ParticleSystem>("PS-Hit", go.transform, false);
+		ParticleSystem brust = Add<ParticleSystem>("Brust", go.transform, false);
 		brust.emission.SetBurst(0, new ParticleSystem.Burst(0f, 10));
 		Obj("Perfect", go.transform, false);
 
@@ -163,7 +163,7 @@ public static class Theme1Scene
 		combo.tag = "Combo";
 		combo.AddComponent<MeshRenderer>().sharedMaterials = Mats(2);
 		Box(combo, Vector3.zero, new Vector3(3, 1, 3));
-		Obj("Particle", combo.transform).AddComponent<ParticleSystem>();
+		Add<ParticleSystem>("Particle", combo.transform);
 
 		Diamond("Diamond", go.transform, new Vector3(0, 2, 0));
 		GameObject extra = Obj("DiamondExtra", go.transform);
@@ -178,7 +178,7 @@ public static class Theme1Scene
 		Diamond d = go.AddComponent<Diamond>();
 		Box(go, Vector3.zero, Vector3.one);
 		d.model = Obj("Model", go.transform);
-		d.effect = Obj("Effect", go.transform).AddComponent<ParticleSystem>();
+		d.effect = Add<ParticleSystem>("Effect", go.transform);
 		return d;
 	}
 
@@ -200,7 +200,7 @@ public static class Theme1Scene
 
 	static LevelUI LevelUI(Transform canvas)
 	{
-		LevelUI l = Obj("LevelUI", canvas).AddComponent<LevelUI>();
+		LevelUI l = Add<LevelUI>("LevelUI", canvas);
 		Transform t = l.transform;
 		l.levelBar = Obj("LevelBar", t);
 		l.progressBar = Image("Progress", l.levelBar.transform);
@@ -210,9 +210,7 @@ public static class Theme1Scene
 		l.songNameText = Text("SongName", t);
 		l.bestScoreText = Text("BestScore", t, "", false);
 		l.currentEndlessLevel = Text("Text", Obj("EndlessLevel", t, false).transform);
-		GameObject mode = Obj("SelectMode", t, false);
-		mode.AddComponent<Image>();
-		l.selectModeText = Text("Text", mode.transform);
+		l.selectModeText = Text("Text", Image("SelectMode", t, false).transform);
 		return l;
 	}
 
@@ -246,7 +244,7 @@ public static class Theme1Scene
 
 	static void TopBar(Transform canvas)
 	{
-		TopBar tb = Obj("TopBar", canvas).AddComponent<TopBar>();
+		TopBar tb = Add<TopBar>("TopBar", canvas);
 		tb.diamondContainer = Obj("Diamond", tb.transform);
 		tb.diamiondText = Text("Text", tb.diamondContainer.transform, "0");
 		tb.diamondPlusText = Text("Plus", tb.diamondContainer.transform, "", false);
@@ -273,8 +271,7 @@ public static class Theme1Scene
 
 	static GameObject UnlockNewSong()
 	{
-		UnlockNewSong p;
-		Transform w = Prefabs.Popup("UnlockNewSong", out p);
+		Transform w = Prefabs.Popup("UnlockNewSong", out UnlockNewSong p);
 		p.title = Text("Title", w);
 		p.itemName = Text("Name", w);
 		p.stt = Text("Stt", w);
@@ -285,8 +282,7 @@ public static class Theme1Scene
 
 	static GameObject AchievementPopUp()
 	{
-		AchievementPopUp p;
-		Transform w = Prefabs.Popup("AchievementPopUp", out p);
+		Transform w = Prefabs.Popup("AchievementPopUp", out AchievementPopUp p);
 		p.achievementName = Text("Name", w);
 		p.diamondText = Text("Diamond", w);
 		Call(Button("Claim", w), p, "Claim");

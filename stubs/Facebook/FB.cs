@@ -11,7 +11,7 @@ namespace Facebook.Unity
 	public delegate void InitDelegate();
 	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET }
 
 	public interface IResult
 	{
@@ -24,9 +24,9 @@ namespace Facebook.Unity
 
 	class FacebookResult : IGraphResult, ILoginResult
 	{
-		public string Error { get; set; }
-		public string RawResult { get; set; }
-		public IDictionary<string, object> ResultDictionary { get; set; }
+		public string Error { get; }
+		public string RawResult { get; }
+		public IDictionary<string, object> ResultDictionary { get; }
 		public FacebookResult(string error, string raw)
 		{
 			Error = error;
@@ -38,9 +38,9 @@ namespace Facebook.Unity
 	public class AccessToken
 	{
 		public static AccessToken CurrentAccessToken { get; internal set; }
-		public string TokenString { get; private set; }
-		public string UserId { get; private set; }
-		public AccessToken(string tokenString, string userId) { TokenString = tokenString; UserId = userId; }
+		public string TokenString { get; }
+		public string UserId { get; }
+		internal AccessToken(string tokenString, string userId) { TokenString = tokenString; UserId = userId; }
 	}
 
 	// This machine's Facebook account; the token string carries the user id ("fbtoken-<id>"), as Firebase Auth's stand-in reads it.
@@ -68,37 +68,37 @@ namespace Facebook.Unity
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
-		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
 		{
-			EngineHost.Post(() => { IsInitialized = true; if (onInitComplete != null) onInitComplete(); });
+			EngineHost.Post(() => { IsInitialized = true; onInitComplete(); });
 		}
 
 		public static void ActivateApp() { }
 
-		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback = null)
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			string id = FacebookAccount.Id, token = FacebookAccount.TokenPrefix + id;
 			AccessToken.CurrentAccessToken = new AccessToken(token, id);
 			string raw = Json.Serialize(new Dictionary<string, object> {
-				{ "access_token", token }, { "user_id", id }, { "granted_permissions", string.Join(",", permissions ?? new string[0]) } });
-			EngineHost.Post(() => { if (callback != null) callback(new FacebookResult(null, raw)); });
+				{ "access_token", token }, { "user_id", id }, { "granted_permissions", string.Join(",", permissions) } });
+			EngineHost.Post(() => callback(new FacebookResult(null, raw)));
 		}
 
 		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
 
-		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
 		{
 			FacebookResult result;
 			if (!IsLoggedIn)
 				result = new FacebookResult("An active access token must be used to query information about the current user.", "{}");
-			else if (method == HttpMethod.GET && query.Trim('/') == "me/friends")
+			else if (query.Trim('/') == "me/friends")
 			{
 				var data = FacebookAccount.Friends.Select(f => (object)new Dictionary<string, object> { { "id", f } }).ToList();
 				result = new FacebookResult(null, Json.Serialize(new Dictionary<string, object> { { "data", data } }));
 			}
 			else
 				result = new FacebookResult("Unsupported request: " + query, "{}");
-			EngineHost.Post(() => { if (callback != null) callback(result); });
+			EngineHost.Post(() => callback(result));
 		}
 	}
 
@@ -112,6 +112,6 @@ namespace Facebook.Unity.Settings
 {
 	public class FacebookSettings
 	{
-		public static string AppId { get; set; } = "0";
+		public static string AppId => "0";
 	}
 }

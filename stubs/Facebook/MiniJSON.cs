@@ -55,17 +55,12 @@ namespace Facebook.MiniJSON
 				case null: sb.Append("null"); break;
 				case string s: sb.Append(JsonSerializer.Serialize(s, Opt)); break;
 				case bool b: sb.Append(b ? "true" : "false"); break;
-				case sbyte or byte or short or ushort or int or uint or long or ulong or float or double or decimal:
+				case int or long or float or double:
 					sb.Append(System.Convert.ToString(v, CultureInfo.InvariantCulture)); break;
-				case IDictionary<string, object> gd:
+				case IDictionary<string, object> d:
 					sb.Append('{');
 					bool first = true;
-					foreach (var p in gd) { if (!first) sb.Append(','); first = false; Write(sb, p.Key); sb.Append(':'); Write(sb, p.Value); }
-					sb.Append('}'); break;
-				case IDictionary d:
-					sb.Append('{');
-					first = true;
-					foreach (DictionaryEntry p in d) { if (!first) sb.Append(','); first = false; Write(sb, p.Key.ToString()); sb.Append(':'); Write(sb, p.Value); }
+					foreach (var p in d) { if (!first) sb.Append(','); first = false; Write(sb, p.Key); sb.Append(':'); Write(sb, p.Value); }
 					sb.Append('}'); break;
 				case IEnumerable l:
 					sb.Append('[');

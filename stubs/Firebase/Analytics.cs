@@ -1,6 +1,5 @@
 // Stand-in for Firebase.Analytics (Firebase Unity SDK): events and user properties are written as a log line and kept in
 // memory (LoggedEvents, UserProperties) until the engine resets.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -9,8 +8,8 @@ namespace Firebase.Analytics
 {
 	public class Parameter
 	{
-		public string Name { get; private set; }
-		public object Value { get; private set; }
+		internal readonly string Name;
+		internal readonly object Value;
 		public Parameter(string parameterName, string parameterValue) { Name = parameterName; Value = parameterValue; }
 		public Parameter(string parameterName, long parameterValue) { Name = parameterName; Value = parameterValue; }
 		public Parameter(string parameterName, double parameterValue) { Name = parameterName; Value = parameterValue; }
@@ -32,22 +31,15 @@ namespace Firebase.Analytics
 		public static void LogEvent(string name, params Parameter[] parameters)
 		{
 			var e = new LoggedEvent { Name = name };
-			foreach (Parameter p in parameters ?? new Parameter[0]) e.Parameters[p.Name] = p.Value;
+			foreach (Parameter p in parameters) e.Parameters[p.Name] = p.Value;
 			LoggedEvents.Add(e);
 			Debug.Log("[Analytics] event " + e);
 		}
-		public static void LogEvent(string name) => LogEvent(name, new Parameter[0]);
-		public static void LogEvent(string name, string parameterName, string parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
-		public static void LogEvent(string name, string parameterName, long parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
-		public static void LogEvent(string name, string parameterName, int parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
-		public static void LogEvent(string name, string parameterName, double parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
 
 		public static void SetUserProperty(string name, string property)
 		{
 			UserProperties[name] = property;
 			Debug.Log("[Analytics] user property " + name + "=" + property);
 		}
-
-		public static void SetCurrentScreen(string screenName, string screenClass) => LogEvent("screen_view", new Parameter("screen_name", screenName), new Parameter("screen_class", screenClass));
 	}
 }

@@ -3,11 +3,10 @@ using System.Threading.Tasks;
 
 namespace Firebase
 {
-	public enum DependencyStatus { Available, UnavailableOther }
+	public enum DependencyStatus { Available }
 
-	public sealed class FirebaseApp
+	public static class FirebaseApp
 	{
-		public static FirebaseApp DefaultInstance { get; } = new FirebaseApp();
 		public static Task<DependencyStatus> CheckAndFixDependenciesAsync() => Task.FromResult(DependencyStatus.Available);
 	}
 }

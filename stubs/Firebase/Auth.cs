@@ -23,7 +23,6 @@ namespace Firebase.Auth
 	{
 		public string UserId { get; internal set; }
 		public string DisplayName { get; internal set; }
-		public string ProviderId => "facebook.com";
 	}
 
 	public class FirebaseAuth
@@ -35,27 +34,13 @@ namespace Firebase.Auth
 		public event EventHandler StateChanged;
 		public FirebaseUser CurrentUser { get; private set; }
 
+		// The credential's token is "fbtoken-<Facebook id>" (Facebook's stand-in makes it for this machine's account).
 		public Task<FirebaseUser> SignInWithCredentialAsync(Credential credential)
 		{
-			const string prefix = "fbtoken-";
-			if (credential == null || credential.Token == null || !credential.Token.StartsWith(prefix) || credential.Token.Length == prefix.Length)
-				return Task.FromException<FirebaseUser>(new Exception("The supplied auth credential is malformed or has expired."));
-			string fbId = credential.Token.Substring(prefix.Length);
-			const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
-			var uid = new StringBuilder();
-			foreach (byte b in SHA256.HashData(Encoding.UTF8.GetBytes("facebook:" + fbId)))
-				if (uid.Length < 28) uid.Append(chars[b % chars.Length]);
-			var user = new FirebaseUser { UserId = uid.ToString(), DisplayName = fbId == Facebook.Unity.FacebookAccount.Id ? Facebook.Unity.FacebookAccount.Name : null };
-			SetUser(user);
-			return Task.FromResult(user);
-		}
-
-		public void SignOut() { if (CurrentUser != null) SetUser(null); }
-
-		void SetUser(FirebaseUser user)
-		{
-			CurrentUser = user;
+			string fbId = credential.Token.Substring(Facebook.Unity.FacebookAccount.TokenPrefix.Length);
+			CurrentUser = new FirebaseUser { UserId = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes("facebook:" + fbId)), 0, 14), DisplayName = Facebook.Unity.FacebookAccount.Name };
 			EngineHost.Post(() => { if (StateChanged != null) StateChanged(this, EventArgs.Empty); });
+			return Task.FromResult(CurrentUser);
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Firebase.Database
 			}
 		}
 
-		internal static string[] Split(string path) => (path ?? "").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+		internal static string[] Split(string path) => path.Split('/', StringSplitOptions.RemoveEmptyEntries);
 
 		internal static object Get(string[] path)
 		{
@@ -44,7 +44,6 @@ namespace Firebase.Database
 		internal static void Set(string[] path, object value)
 		{
 			value = Normalize(value);
-			if (path.Length == 0) { root = value as Dictionary<string, object> ?? new Dictionary<string, object>(); return; }
 			var chain = new List<Dictionary<string, object>> { Root };
 			for (int i = 0; i < path.Length - 1; i++)
 			{
@@ -73,12 +72,11 @@ namespace Firebase.Database
 			{
 				case null: return null;
 				case string or bool: return v;
-				case sbyte or byte or short or ushort or int or uint or long or ulong: return Convert.ToInt64(v);
-				case float or double or decimal:
-					double x = Convert.ToDouble(v, CultureInfo.InvariantCulture);
+				case int or long: return Convert.ToInt64(v);
+				case float or double:
+					double x = Convert.ToDouble(v);
 					return x == Math.Floor(x) && Math.Abs(x) < 9e15 ? (object)(long)x : x;
-				case IDictionary<string, object> gd: return Node(gd.Select(p => new KeyValuePair<string, object>(p.Key, p.Value)));
-				case IDictionary d: return Node(d.Keys.Cast<object>().Select(k => new KeyValuePair<string, object>(k.ToString(), d[k])));
+				case IDictionary<string, object> d: return Node(d);
 				case IEnumerable l: return Node(l.Cast<object>().Select((c, i) => new KeyValuePair<string, object>(i.ToString(), c)));
 				default: return v.ToString();
 			}
@@ -137,7 +135,7 @@ namespace Firebase.Database
 		public Task<DataSnapshot> GetValueAsync()
 		{
 			object node = FirebaseDatabase.Get(path);
-			string key = path.Length == 0 ? null : path[path.Length - 1];
+			string key = path.LastOrDefault();
 			var d = node as Dictionary<string, object>;
 			if (d == null || !byValue && first == null && last == null) return Task.FromResult(new DataSnapshot(key, node, null));
 			var order = byValue
@@ -154,16 +152,14 @@ namespace Firebase.Database
 	public class DatabaseReference : Query
 	{
 		internal DatabaseReference(string[] path) : base(path) { }
-		public string Key => path.Length == 0 ? null : path[path.Length - 1];
 		public DatabaseReference Child(string pathString) => new DatabaseReference(path.Concat(FirebaseDatabase.Split(pathString)).ToArray());
 
-		public Task SetValueAsync(object value)
+		public Task RemoveValueAsync()
 		{
-			FirebaseDatabase.Set(path, value);
+			FirebaseDatabase.Set(path, null);
 			FirebaseDatabase.Save();
 			return Task.CompletedTask;
 		}
-		public Task RemoveValueAsync() => SetValueAsync(null);
 
 		// A multi-path update: each key is a '/' path under this reference.
 		public Task UpdateChildrenAsync(IDictionary<string, object> update)
@@ -180,9 +176,8 @@ namespace Firebase.Database
 		readonly List<KeyValuePair<string, object>> order;
 		internal DataSnapshot(string key, object node, List<KeyValuePair<string, object>> order) { Key = key; this.node = node; this.order = order; }
 
-		public string Key { get; private set; }
+		public string Key { get; }
 		public object Value => FirebaseDatabase.Copy(node);
-		public bool Exists => node != null;
 		public long ChildrenCount => node is Dictionary<string, object> d ? d.Count : 0;
 
 		public IEnumerable<DataSnapshot> Children =>

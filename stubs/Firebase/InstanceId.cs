@@ -16,9 +16,9 @@ namespace Firebase.InstanceId
 			if (!File.Exists(file))
 			{
 				Directory.CreateDirectory(Application.persistentDataPath);
-				File.WriteAllText(file, Guid.NewGuid().ToString("N").Substring(0, 11) + ":APA91b" + Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N"));
+				File.WriteAllText(file, Guid.NewGuid().ToString("N"));
 			}
-			return Task.FromResult(File.ReadAllText(file).Trim());
+			return Task.FromResult(File.ReadAllText(file));
 		}
 	}
 }

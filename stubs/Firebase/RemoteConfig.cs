@@ -11,14 +11,14 @@ using UnityEngine;
 namespace Firebase.RemoteConfig
 {
 	public enum LastFetchStatus { Success, Failure, Pending }
-	public enum FetchFailureReason { Invalid, Throttled, Error }
+	public enum FetchFailureReason { Error, Throttled }
 
 	public class ConfigInfo
 	{
 		public DateTime FetchTime { get; internal set; }
 		public LastFetchStatus LastFetchStatus { get; internal set; } = LastFetchStatus.Pending;
-		public FetchFailureReason LastFetchFailureReason { get; internal set; } = FetchFailureReason.Invalid;
-		public DateTime ThrottledEndTime { get; internal set; }
+		public FetchFailureReason LastFetchFailureReason { get; internal set; }
+		public DateTime ThrottledEndTime { get; }
 	}
 
 	public struct ConfigValue

@@ -6,16 +6,12 @@ using UnityEngine;
 
 public static class IronSourceAdUnits
 {
-	public static string REWARDED_VIDEO => "rewardedvideo";
-	public static string INTERSTITIAL => "interstitial";
-	public static string BANNER => "banner";
+	public const string REWARDED_VIDEO = "rewardedvideo", INTERSTITIAL = "interstitial", BANNER = "banner";
 }
 
 public class IronSourceBannerSize
 {
-	public static readonly IronSourceBannerSize BANNER = new IronSourceBannerSize("BANNER");
-	public string Description { get; private set; }
-	public IronSourceBannerSize(string description) { Description = description; }
+	public static readonly IronSourceBannerSize BANNER = new IronSourceBannerSize();
 }
 
 public class IronSourceConfig
@@ -26,22 +22,12 @@ public class IronSourceConfig
 
 public class IronSourceError
 {
-	readonly int code;
 	readonly string description;
-	public IronSourceError(int errorCode, string errorDescription) { code = errorCode; description = errorDescription; }
-	public int getCode() => code;
+	internal IronSourceError(string errorDescription) { description = errorDescription; }
 	public string getDescription() => description;
 }
 
-public class IronSourcePlacement
-{
-	readonly string name, rewardName;
-	readonly int rewardAmount;
-	public IronSourcePlacement(string placementName, string rewardName, int rewardAmount) { name = placementName; this.rewardName = rewardName; this.rewardAmount = rewardAmount; }
-	public string getPlacementName() => name;
-	public string getRewardName() => rewardName;
-	public int getRewardAmount() => rewardAmount;
-}
+public class IronSourcePlacement { }
 
 public class IronSourceSegment
 {
@@ -51,25 +37,24 @@ public class IronSourceSegment
 
 public static class IronSourceEvents
 {
-#pragma warning disable CS0414 // clicks, segments and banner screens never happen here
-	public static event Action onInterstitialAdReadyEvent, onInterstitialAdClosedEvent, onInterstitialAdClickedEvent;
-	public static event Action<IronSourceError> onInterstitialAdLoadFailedEvent;
-	public static event Action onRewardedVideoAdClosedEvent, onRewardedVideoAdEndedEvent;
-	public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent, onRewardedVideoAdClickedEvent;
-	public static event Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
-	public static event Action onBannerAdLoadedEvent, onBannerAdClickedEvent, onBannerAdScreenPresentedEvent, onBannerAdScreenDismissedEvent, onBannerAdLeftApplicationEvent;
-	public static event Action<IronSourceError> onBannerAdLoadFailedEvent;
-	public static event Action<string> onSegmentReceivedEvent;
-#pragma warning restore CS0414
+	public static event Action onInterstitialAdReadyEvent, onInterstitialAdClosedEvent, onRewardedVideoAdClosedEvent, onBannerAdLoadedEvent;
+	public static event Action<IronSourceError> onInterstitialAdLoadFailedEvent, onRewardedVideoAdShowFailedEvent, onBannerAdLoadFailedEvent;
+	public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
+	// Clicks, video ends, banner screens and segments never happen here: their handlers are not kept.
+	public static event Action onInterstitialAdClickedEvent { add { } remove { } }
+	public static event Action onRewardedVideoAdEndedEvent { add { } remove { } }
+	public static event Action<IronSourcePlacement> onRewardedVideoAdClickedEvent { add { } remove { } }
+	public static event Action onBannerAdClickedEvent { add { } remove { } }
+	public static event Action onBannerAdScreenPresentedEvent { add { } remove { } }
+	public static event Action onBannerAdScreenDismissedEvent { add { } remove { } }
+	public static event Action onBannerAdLeftApplicationEvent { add { } remove { } }
+	public static event Action<string> onSegmentReceivedEvent { add { } remove { } }
 
 	internal static void Clear()
 	{
-		onInterstitialAdReadyEvent = onInterstitialAdClosedEvent = onInterstitialAdClickedEvent = null;
+		onInterstitialAdReadyEvent = onInterstitialAdClosedEvent = onRewardedVideoAdClosedEvent = onBannerAdLoadedEvent = null;
 		onInterstitialAdLoadFailedEvent = onRewardedVideoAdShowFailedEvent = onBannerAdLoadFailedEvent = null;
-		onRewardedVideoAdClosedEvent = onRewardedVideoAdEndedEvent = null;
-		onRewardedVideoAdRewardedEvent = onRewardedVideoAdClickedEvent = null;
-		onBannerAdLoadedEvent = onBannerAdClickedEvent = onBannerAdScreenPresentedEvent = onBannerAdScreenDismissedEvent = onBannerAdLeftApplicationEvent = null;
-		onSegmentReceivedEvent = null;
+		onRewardedVideoAdRewardedEvent = null;
 	}
 
 	internal static void InterstitialReady() => onInterstitialAdReadyEvent?.Invoke();
@@ -88,7 +73,7 @@ public class IronSource
 	bool initialized, interstitialReady;
 	static IronSource() { EngineHost.OnReset += () => { Agent.initialized = Agent.interstitialReady = false; IronSourceEvents.Clear(); }; }
 
-	static IronSourceError NotInitialized => new IronSourceError(508, "Init failed - the SDK was not initialized");
+	static IronSourceError NotInitialized => new IronSourceError("Init failed - the SDK was not initialized");
 
 	public void init(string appKey, params string[] adUnits) { initialized = true; }
 	public void validateIntegration() { }
@@ -101,7 +86,7 @@ public class IronSource
 		if (!initialized) { EngineHost.Post(() => IronSourceEvents.RewardedVideoShowFailed(NotInitialized)); return; }
 		EngineHost.Post(() =>
 		{
-			IronSourceEvents.RewardedVideoRewarded(new IronSourcePlacement("DefaultRewardedVideo", "Virtual Item", 1));
+			IronSourceEvents.RewardedVideoRewarded(new IronSourcePlacement());
 			IronSourceEvents.RewardedVideoClosed();
 		});
 	}

@@ -3,12 +3,8 @@ using System;
 
 public class AndroidPermissionCallback
 {
-	internal readonly Action<string> onGranted, onDenied;
-	public AndroidPermissionCallback(Action<string> onGrantedCallback, Action<string> onDeniedCallback)
-	{
-		onGranted = onGrantedCallback;
-		onDenied = onDeniedCallback;
-	}
+	internal readonly Action<string> onGranted;
+	public AndroidPermissionCallback(Action<string> onGrantedCallback, Action<string> onDeniedCallback) { onGranted = onGrantedCallback; }
 }
 
 public static class AndroidPermissionsManager
@@ -16,6 +12,6 @@ public static class AndroidPermissionsManager
 	public static bool IsPermissionGranted(string permissionName) => true;
 	public static void RequestPermission(string[] permissionNames, AndroidPermissionCallback callback)
 	{
-		foreach (string p in permissionNames) callback.onGranted?.Invoke(p);
+		foreach (string p in permissionNames) callback.onGranted(p);
 	}
 }

@@ -7,7 +7,7 @@ public class NativeShare
 	readonly List<string> files = new List<string>();
 	string subject = "", text = "";
 
-	public NativeShare AddFile(string filePath, string mime = null) { files.Add(filePath); return this; }
+	public NativeShare AddFile(string filePath) { files.Add(filePath); return this; }
 	public NativeShare SetSubject(string subject) { this.subject = subject; return this; }
 	public NativeShare SetText(string text) { this.text = text; return this; }
 	public void Share() { Debug.Log("[NativeShare] subject: " + subject + " | text: " + text + " | files: " + string.Join(", ", files)); }

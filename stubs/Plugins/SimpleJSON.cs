@@ -8,6 +8,5 @@ namespace UTNotifications
 		readonly object value;
 		JSONNode(object value) { this.value = value; }
 		public static JSONNode Parse(string aJSON) => new JSONNode(Json.Deserialize(aJSON));
-		public override string ToString() => Json.Serialize(value);
 	}
 }

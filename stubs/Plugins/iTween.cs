@@ -1,5 +1,5 @@
 // Stand-in for iTween (tweening plugin): MoveTo moves the object's y (local when "islocal") to "y" over "time" seconds
-// after "delay", with the "easetype" curve (easeOutExpo by default, easeInExpo, linear); Hash builds the argument table.
+// after "delay", with the "easetype" curve (easeOutExpo by default, or easeInExpo); Hash builds the argument table.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -24,9 +24,9 @@ public class iTween : MonoBehaviour
 		if (t == null) t = target.AddComponent<iTween>();
 		t.local = args["islocal"] is bool l && l;
 		t.to = Convert.ToSingle(args["y"]);
-		t.time = args.ContainsKey("time") ? Convert.ToSingle(args["time"]) : 1f;
-		t.delay = args.ContainsKey("delay") ? Convert.ToSingle(args["delay"]) : 0f;
-		t.ease = args["easetype"] as string ?? "easeOutExpo";
+		t.time = Convert.ToSingle(args["time"]);
+		t.delay = Convert.ToSingle(args["delay"]);
+		t.ease = args["easetype"] as string;
 		t.elapsed = 0;
 		t.running = true;
 		t.from = float.NaN;
@@ -40,7 +40,7 @@ public class iTween : MonoBehaviour
 		Vector3 p = local ? transform.localPosition : transform.position;
 		if (float.IsNaN(from)) from = p.y;
 		float k = time <= 0 ? 1 : Mathf.Min(1, (elapsed - delay) / time);
-		float e = k >= 1 ? 1 : ease == "linear" ? k : ease == "easeInExpo" ? Mathf.Pow(2, 10 * (k - 1)) : 1 - Mathf.Pow(2, -10 * k);
+		float e = k >= 1 ? 1 : ease == "easeInExpo" ? Mathf.Pow(2, 10 * (k - 1)) : 1 - Mathf.Pow(2, -10 * k);
 		p.y = from + (to - from) * e;
 		if (local) transform.localPosition = p; else transform.position = p;
 		if (k >= 1) running = false;

@@ -8,12 +8,10 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		readonly string className;
-		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+		public AndroidJavaObject(string className) { this.className = className; }
 
 		public T Call<T>(string methodName, params object[] args) => Answer<T>(null);
-		public void Call(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) => Answer<T>(methodName);
-		public void CallStatic(string methodName, params object[] args) { }
 		public T GetStatic<T>(string fieldName) => Answer<T>(null);
 		public void Dispose() { }
 

@@ -6,7 +6,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, Android = 11, LinuxPlayer = 13 }
 	public enum SystemLanguage
 	{
 		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish,
@@ -22,7 +22,7 @@ namespace UnityEngine
 		public static string version { get; set; } = "1.0";
 		public static string productName { get; set; } = "Game";
 		public static string identifier { get; set; } = "com.company.game";
-		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
+		public static ThreadPriority backgroundLoadingPriority;
 		public static string dataPath => Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory);
 		public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 		public static string persistentDataPath => persistent ?? (persistent = Folder(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
@@ -69,7 +69,6 @@ namespace UnityEngine
 		public static float deltaTime => Engine.Step;
 		public static float unscaledDeltaTime => Engine.Step;
 		public static float fixedDeltaTime => Engine.Step;
-		public static int frameCount => Engine.frame;
 	}
 
 	public static class Input
@@ -77,14 +76,14 @@ namespace UnityEngine
 		static bool held;
 		static int downFrame = -1;
 		public static Vector3 mousePosition { get; private set; }
-		public static bool multiTouchEnabled { get; set; } = true;
+		public static bool multiTouchEnabled;
 		public static bool GetMouseButton(int button) => button == 0 && held;
 		public static bool GetMouseButtonDown(int button) => button == 0 && downFrame == Engine.frame;
 
 		internal static void Press(float x, float y) { held = true; downFrame = Engine.frame + 1; mousePosition = new Vector3(x, y, 0); }
 		internal static void Move(float x, float y) => mousePosition = new Vector3(x, y, 0);
 		internal static void Release() => held = false;
-		internal static void Reset() { held = false; downFrame = -1; mousePosition = Vector3.zero; multiTouchEnabled = true; }
+		internal static void Reset() { held = false; downFrame = -1; mousePosition = Vector3.zero; }
 	}
 
 	public static class Screen

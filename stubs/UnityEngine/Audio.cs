@@ -4,12 +4,12 @@ using System;
 
 namespace UnityEngine
 {
-	public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
+	public enum AudioDataLoadState { Unloaded = 0, Loaded = 2, Failed = 3 }
 
 	public class AudioClip : Object
 	{
 		public float length { get; internal set; }
-		public AudioDataLoadState loadState { get; internal set; } = AudioDataLoadState.Unloaded;
+		public AudioDataLoadState loadState { get; internal set; }
 	}
 
 	public class AudioSource : Behaviour

@@ -17,15 +17,8 @@ namespace UnityEngine
 		internal static Object Instantiate(Object original, Transform parent, bool hasParent)
 		{
 			if ((object)original == null || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
+			GameObject src = original as GameObject ?? ((Component)original).gameObject;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-			if (src == null)
-			{
-				var copy = (Object)New(original.GetType());
-				CopyFields(original, copy, map, 0);
-				copy._name = original._name + "(Clone)";
-				return copy;
-			}
 			Engine.RunBuild(() =>
 			{
 				var pairs = new List<(Component, Component)>();

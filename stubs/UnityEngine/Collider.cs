@@ -3,16 +3,14 @@ using System;
 
 namespace UnityEngine
 {
-	public class Collider : Component
+	public abstract class Collider : Component
 	{
-		public bool enabled = true;
-		public bool isTrigger;
-		internal virtual (Vector3 min, Vector3 max) WorldBox() => (transform.position, transform.position);
+		internal abstract (Vector3 min, Vector3 max) WorldBox();
 	}
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center = Vector3.zero;
+		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
 		internal override (Vector3 min, Vector3 max) WorldBox()

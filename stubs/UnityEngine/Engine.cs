@@ -19,7 +19,7 @@ namespace UnityEngine
 		internal readonly ConcurrentQueue<object> queue = new ConcurrentQueue<object>();
 		protected override void QueueTask(Task task) => queue.Enqueue(task);
 		protected override bool TryExecuteTaskInline(Task task, bool queued) => Engine.loopThread == Thread.CurrentThread && TryExecuteTask(task);
-		protected override IEnumerable<Task> GetScheduledTasks() { foreach (var o in queue) if (o is Task t) yield return t; }
+		protected override IEnumerable<Task> GetScheduledTasks() => null;
 		internal void Drain()
 		{
 			for (int n = queue.Count; n > 0 && queue.TryDequeue(out object item); n--)
@@ -35,7 +35,6 @@ namespace UnityEngine
 		internal const float Step = 1f / 60f;
 		internal static readonly List<Transform> roots = new List<Transform>();
 		internal static readonly List<Component> live = new List<Component>();
-		internal static long creationCounter;
 		internal static int prefabBuilding, frame;
 		internal static double time;
 		internal static Thread loopThread;
@@ -53,7 +52,6 @@ namespace UnityEngine
 		static HashSet<(Collider, Collider)> overlaps = new HashSet<(Collider, Collider)>();
 		static readonly List<(bool down, Vector2 pos)> pointerEvents = new List<(bool, Vector2)>();
 		static GameObject pressed;
-		static Vector2 pressPos;
 
 		internal static bool Building => builds.Count > 0;
 		internal static int IndexOf<T>(List<T> l, T x) where T : class => l.FindIndex(e => ReferenceEquals(e, x));
@@ -323,8 +321,8 @@ namespace UnityEngine
 				activeScene = op.sceneName;
 				RunBuild(build);
 				ProcessDestroys();
-				op.Complete();
-				SceneManager.RaiseLoaded(new Scene(op.sceneName));
+				op.isDone = true;
+				SceneManager.RaiseLoaded();
 			}
 		}
 
@@ -361,7 +359,7 @@ namespace UnityEngine
 		static void Triggers()
 		{
 			var cols = new List<Collider>();
-			foreach (var c in live) if (c is Collider col && !col.destroyed && col.enabled && col.gameObject.activeInHierarchy) cols.Add(col);
+			foreach (var c in live) if (c is Collider col && !col.destroyed && col.gameObject.activeInHierarchy) cols.Add(col);
 			var boxes = new (Vector3 min, Vector3 max)[cols.Count];
 			for (int i = 0; i < cols.Count; i++) boxes[i] = cols[i].WorldBox();
 			var now = new HashSet<(Collider, Collider)>();
@@ -395,28 +393,25 @@ namespace UnityEngine
 			pointerEvents.Clear();
 			foreach (var (down, pos) in events)
 			{
-				var data = new PointerEventData { position = pos, pressPosition = down ? (pressPos = pos) : pressPos };
+				var data = new PointerEventData();
 				if (down)
 				{
 					pressed = null;
 					foreach (var g in Hierarchy(true))
-						if (Handler<IPointerDownHandler>(g) != null && Covers(g, pos)) pressed = g;
+						if (Handlers<IPointerDownHandler>(g).Count > 0 && Covers(g, pos)) pressed = g;
 					if (pressed == null) continue;
-					data.pointerPress = pressed;
 					foreach (var h in Handlers<IPointerDownHandler>(pressed)) Guard(() => h.OnPointerDown(data));
 				}
 				else if (pressed != null)
 				{
 					var g = pressed;
 					pressed = null;
-					data.pointerPress = g;
 					foreach (var h in Handlers<IPointerUpHandler>(g)) Guard(() => h.OnPointerUp(data));
 					foreach (var h in Handlers<IPointerClickHandler>(g)) Guard(() => h.OnPointerClick(data));
 				}
 			}
 		}
 
-		static T Handler<T>(GameObject g) where T : class { foreach (var h in Handlers<T>(g)) return h; return null; }
 		static List<T> Handlers<T>(GameObject g) where T : class
 		{
 			var l = new List<T>();
@@ -427,7 +422,7 @@ namespace UnityEngine
 
 		static bool Covers(GameObject g, Vector2 p)
 		{
-			if (!(g.transform is RectTransform rt) || rt.sizeDelta == Vector2.zero) return true;
+			if (!(g.transform is RectTransform rt) || rt.sizeDelta.magnitude < 1e-5f) return true;
 			Vector3 c = rt.position, s = rt.lossyScale;
 			float hw = Math.Abs(rt.sizeDelta.x * s.x) / 2, hh = Math.Abs(rt.sizeDelta.y * s.y) / 2;
 			return p.x >= c.x - hw && p.x <= c.x + hw && p.y >= c.y - hh && p.y <= c.y + hh;

@@ -2,7 +2,6 @@
 // frames, pointer input, pause and quit.
 using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -10,9 +9,7 @@ namespace UnityEngine
 	public static class EngineHost
 	{
 		public static event Action OnReset;
-		public static int Generation { get; private set; }
 		public static readonly List<string> OpenedUrls = new List<string>();
-		public static TaskScheduler Scheduler => Engine.scheduler;
 		public static bool HasQuit => Engine.hasQuit;
 		public static string ActiveSceneName => Engine.activeScene;
 
@@ -25,7 +22,6 @@ namespace UnityEngine
 			SceneManager.Reset();
 			Application.Reset();
 			PlayerPrefs.LoadFromDisk();
-			Generation++;
 			OnReset?.Invoke();
 		}
 

@@ -6,11 +6,9 @@ using System.Reflection;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	// A call set up in the scene (target object + public method name, optional argument); kept and remapped by Instantiate.
-	[Serializable]
 	public class PersistentCall
 	{
 		public Object target;
@@ -37,20 +35,14 @@ namespace UnityEngine.Events
 		}
 	}
 
-	[Serializable]
 	public class UnityEvent
 	{
-		[SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
-		[NonSerialized] List<UnityAction> runtime;
-		List<UnityAction> listeners => runtime ?? (runtime = new List<UnityAction>());
-		List<PersistentCall> persistent => m_PersistentCalls ?? (m_PersistentCalls = new List<PersistentCall>());
+		List<PersistentCall> persistent = new List<PersistentCall>();
+		[NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) => listeners.Add(call);
-		public void RemoveListener(UnityAction call) => listeners.Remove(call);
-		public void RemoveAllListeners() => listeners.Clear();
 		public void AddPersistentListener(Object target, string methodName, string argument = null) =>
 			persistent.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
-		public int GetPersistentEventCount() => persistent.Count;
 
 		public void Invoke()
 		{

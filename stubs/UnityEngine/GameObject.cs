@@ -11,21 +11,18 @@ namespace UnityEngine
 		bool active = true;
 		Transform tr;
 
-		public GameObject() : this("New Game Object") { }
-		public GameObject(string name, params Type[] components)
+		public GameObject(string name)
 		{
 			_name = name;
 			isPrefab = Engine.prefabBuilding > 0;
 			tr = new Transform();
 			Attach(tr);
 			if (!isPrefab) Engine.roots.Add(tr);
-			foreach (var t in components) AddComponent(t);
 		}
 
 		public Transform transform => tr;
 		public GameObject gameObject => this;
 		public string tag { get; set; } = "Untagged";
-		public bool CompareTag(string t) => tag == t;
 		public bool activeSelf => active;
 		public bool activeInHierarchy => active && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
 
@@ -40,7 +37,6 @@ namespace UnityEngine
 		internal void Attach(Component c)
 		{
 			c.gameObject = this;
-			c.order = ++Engine.creationCounter;
 			components.Add(c);
 		}
 
@@ -56,7 +52,7 @@ namespace UnityEngine
 		{
 			if (typeof(Transform).IsAssignableFrom(type))
 			{
-				if (!type.IsInstanceOfType(tr)) { var nt = (Transform)Activator.CreateInstance(type, true); nt.gameObject = this; nt.order = tr.order; ReplaceTransform(nt); }
+				if (!type.IsInstanceOfType(tr)) { var nt = (Transform)Activator.CreateInstance(type, true); nt.gameObject = this; ReplaceTransform(nt); }
 				return tr;
 			}
 			var c = (Component)Activator.CreateInstance(type, true);
@@ -65,11 +61,10 @@ namespace UnityEngine
 			return c;
 		}
 
-		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(Type type)
+		public T GetComponent<T>()
 		{
-			foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-			return null;
+			foreach (var c in components) if (!c.destroyed && c is T t) return t;
+			return default(T);
 		}
 		public T[] GetComponents<T>()
 		{

@@ -9,13 +9,9 @@ namespace UnityEngine
 {
 	public static class JsonUtility
 	{
-		static readonly JsonSerializerOptions compact = Make(false), pretty = Make(true);
-
-		static JsonSerializerOptions Make(bool indent) => new JsonSerializerOptions
+		static readonly JsonSerializerOptions options = new JsonSerializerOptions
 		{
-			WriteIndented = indent,
 			IncludeFields = true,
-			IgnoreReadOnlyFields = true,
 			NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals,
 			Converters = { new StringConverter() },
 			TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { Contract } },
@@ -54,9 +50,7 @@ namespace UnityEngine
 			public override void Write(Utf8JsonWriter writer, string value, JsonSerializerOptions options) => writer.WriteStringValue(value ?? "");
 		}
 
-		public static string ToJson(object obj) => ToJson(obj, false);
-		public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : compact);
-		public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default(T) : JsonSerializer.Deserialize<T>(json, compact);
-		public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : JsonSerializer.Deserialize(json, type, compact);
+		public static string ToJson(object obj) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), options);
+		public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default(T) : JsonSerializer.Deserialize<T>(json, options);
 	}
 }

@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.Object (Unity engine): Unity's null for destroyed objects, Destroy at the end of the frame,
 // DontDestroyOnLoad, Instantiate as the serializer clones.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -27,7 +25,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) => !Same(o, null);
 		public override bool Equals(object other) => other is Object o ? Same(this, o) : other == null && destroyed;
 		public override int GetHashCode() => base.GetHashCode();
-		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		public static void Destroy(Object obj) { if (!Same(obj, null)) Engine.QueueDestroy(obj); }
 		public static void DontDestroyOnLoad(Object target)
@@ -40,13 +37,5 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, true);
-		public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false);
-
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			var list = new List<T>();
-			foreach (var o in Engine.LiveObjectsOf(typeof(T))) list.Add((T)o);
-			return list.ToArray();
-		}
 	}
 }

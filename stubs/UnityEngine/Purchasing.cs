@@ -6,72 +6,62 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
+	public enum ProductType { Consumable, NonConsumable }
 	public enum PurchaseProcessingResult { Complete, Pending }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+	public enum InitializationFailureReason { NoProductsAvailable }
+	public enum PurchaseFailureReason { PaymentDeclined }
 
 	public interface IPurchasingModule { }
 	public interface IExtensionProvider { }
 
 	public class StandardPurchasingModule : IPurchasingModule
 	{
-		static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
-		public static StandardPurchasingModule Instance() => instance;
+		public static StandardPurchasingModule Instance() => new StandardPurchasingModule();
 	}
 
 	public class ConfigurationBuilder
 	{
-		internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
-		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
+		internal readonly List<string> ids = new List<string>();
+		public static ConfigurationBuilder Instance(IPurchasingModule module) => new ConfigurationBuilder();
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
-			products.Add(new ProductDefinition(id, type));
+			ids.Add(id);
 			return this;
 		}
 	}
 
 	public class ProductDefinition
 	{
-		public string id { get; private set; }
-		public ProductType type { get; private set; }
-		public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+		public string id { get; internal set; }
 	}
 
 	public class ProductMetadata
 	{
 		public string localizedPriceString { get; internal set; }
 		public string localizedTitle { get; internal set; }
-		public string isoCurrencyCode => "USD";
 	}
 
 	public class Product
 	{
 		public ProductDefinition definition { get; internal set; }
 		public ProductMetadata metadata { get; internal set; }
-		public bool availableToPurchase => true;
-		public string transactionID { get; internal set; }
-		public bool hasReceipt => transactionID != null;
 	}
 
 	public class ProductCollection
 	{
-		public Product[] all { get; internal set; }
+		internal Product[] all;
 		public Product WithID(string id) => all.FirstOrDefault(p => p.definition.id == id);
 	}
 
 	public class PurchaseEventArgs
 	{
-		public Product purchasedProduct { get; private set; }
-		internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
+		public Product purchasedProduct { get; internal set; }
 	}
 
 	public interface IStoreController
 	{
 		ProductCollection products { get; }
 		void InitiatePurchase(Product product);
-		void InitiatePurchase(string productId);
-		void ConfirmPendingPurchase(Product product);
 	}
 
 	public interface IStoreListener
@@ -87,11 +77,11 @@ namespace UnityEngine.Purchasing
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			string[] prices = { "$0.99", "$1.99", "$2.99", "$4.99", "$9.99" };
-			var store = new Store(listener, builder.products.Select((d, i) => new Product
+			var store = new Store { listener = listener, products = new ProductCollection { all = builder.ids.Select((id, i) => new Product
 			{
-				definition = d,
-				metadata = new ProductMetadata { localizedPriceString = prices[Math.Min(i, prices.Length - 1)], localizedTitle = d.id.Substring(d.id.LastIndexOf('.') + 1).Replace('_', ' ') }
-			}).ToArray());
+				definition = new ProductDefinition { id = id },
+				metadata = new ProductMetadata { localizedPriceString = prices[Math.Min(i, prices.Length - 1)], localizedTitle = id.Substring(id.LastIndexOf('.') + 1).Replace('_', ' ') }
+			}).ToArray() } };
 			EngineHost.Post(() =>
 			{
 				if (store.products.all.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
@@ -101,35 +91,24 @@ namespace UnityEngine.Purchasing
 
 		class Store : IStoreController, IExtensionProvider
 		{
-			readonly IStoreListener listener;
-			public ProductCollection products { get; private set; }
-			public Store(IStoreListener listener, Product[] all) { this.listener = listener; products = new ProductCollection { all = all }; }
+			internal IStoreListener listener;
+			public ProductCollection products { get; internal set; }
 
-			public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
 			public void InitiatePurchase(Product product)
 			{
-				if (product == null || !products.all.Contains(product))
-					EngineHost.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable));
-				else if (TestStore.Take(product.definition.id))
-					EngineHost.Post(() => { product.transactionID = Guid.NewGuid().ToString("N"); listener.ProcessPurchase(new PurchaseEventArgs(product)); });
+				if (TestStore.approved.Remove(product.definition.id))
+					EngineHost.Post(() => listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product }));
 				else
 					EngineHost.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
 			}
-			public void ConfirmPendingPurchase(Product product) { }
 		}
 	}
 
 	// The only way to have a purchase paid: a test approves one purchase of the product (cleared on EngineHost reset).
 	public static class TestStore
 	{
-		static readonly Dictionary<string, int> approved = new Dictionary<string, int>();
+		internal static readonly List<string> approved = new List<string>();
 		static TestStore() { EngineHost.OnReset += approved.Clear; }
-		public static void Approve(string productId) { approved[productId] = approved.TryGetValue(productId, out int n) ? n + 1 : 1; }
-		internal static bool Take(string productId)
-		{
-			if (!approved.TryGetValue(productId, out int n) || n == 0) return false;
-			approved[productId] = n - 1;
-			return true;
-		}
+		public static void Approve(string productId) { approved.Add(productId); }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine rendering types (Unity engine): materials, renderers, textures, sprites, particles, animation, camera; values kept, nothing drawn.
+// Stand-in for UnityEngine rendering types (Unity engine): materials, renderers, textures, sprites, particles, animation, camera; values read back are kept, nothing drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,29 +9,20 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		public Material() { }
-		public Material(Material source)
-		{
-			_name = source._name;
-			foreach (var kv in source.colors) colors[kv.Key] = kv.Value;
-			foreach (var kv in source.textures) textures[kv.Key] = kv.Value;
-		}
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+		public Material(Material source) { foreach (var kv in source.colors) colors[kv.Key] = kv.Value; }
+		public Color color { set => SetColor("_Color", value); }
 		public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : Color.white;
 		public void SetColor(string name, Color value) => colors[name] = value;
-		public Texture GetTexture(string name) => textures.TryGetValue(name, out Texture t) ? t : null;
-		public void SetTexture(string name, Texture value) => textures[name] = value;
+		public void SetTexture(string name, Texture2D value) { }
 	}
 
 	public class Renderer : Component
 	{
-		[SerializeField] bool m_Enabled = true;
-		[SerializeField] Material[] m_Materials = new Material[0];
+		public bool enabled = true;
+		Material[] m_Materials = new Material[0];
 		[NonSerialized] bool instanced;
-		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-		public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set { m_Materials = (Material[])(value ?? new Material[0]).Clone(); instanced = false; } }
+		public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set { m_Materials = (Material[])value.Clone(); instanced = false; } }
 		public Material sharedMaterial
 		{
 			get => m_Materials.Length > 0 ? m_Materials[0] : null;
@@ -49,9 +40,7 @@ namespace UnityEngine
 				}
 				return (Material[])m_Materials.Clone();
 			}
-			set => sharedMaterials = value;
 		}
-		public Material material { get => materials.Length > 0 ? materials[0] : null; set => sharedMaterial = value; }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -64,33 +53,25 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Color color = Color.white;
-		public Sprite sprite;
 	}
 
 	public class TextMesh : Component
 	{
 		public string text = "";
-		public Color color = Color.white;
 	}
 
 	public class CanvasRenderer : Component
 	{
-		[NonSerialized] float alpha = 1f;
-		public void SetAlpha(float value) => alpha = value;
-		public float GetAlpha() => alpha;
+		internal float alpha = 1f;
+		public void SetAlpha(float value) { alpha = value; }
 	}
 
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
-	public class Texture : Object
+	public class Texture2D : Object
 	{
-		public int width { get; protected set; }
-		public int height { get; protected set; }
-	}
-
-	public class Texture2D : Texture
-	{
-		Color[] pixels;
+		readonly Color[] pixels;
+		public readonly int width, height;
 		public readonly TextureFormat format;
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
@@ -100,7 +81,6 @@ namespace UnityEngine
 		}
 		public Color GetPixel(int x, int y) => pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-		public Color[] GetPixels() => (Color[])pixels.Clone();
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
 		{
 			var r = new Color[blockWidth * blockHeight];
@@ -174,16 +154,12 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		Sprite() { }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot, _name = texture != null ? texture._name : "" };
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { _name = texture != null ? texture._name : "" };
 	}
 
 	public class ParticleSystem : Component
 	{
-		[Serializable]
 		public struct MinMaxCurve
 		{
 			public float constant;
@@ -191,32 +167,24 @@ namespace UnityEngine
 			public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
 		}
 
-		[Serializable]
 		public struct Burst
 		{
-			public float time;
 			public MinMaxCurve count;
-			public Burst(float time, float count) { this.time = time; this.count = count; }
+			public Burst(float time, float count) { this.count = count; }
 		}
 
-		// Modules are views on the system, as in Unity: setting a value on a copy changes the system.
 		public struct MainModule
 		{
-			readonly ParticleSystem ps;
-			internal MainModule(ParticleSystem ps) { this.ps = ps; }
-			public float duration { get => ps.m_Duration; set => ps.m_Duration = value; }
-			public bool loop { get => ps.m_Loop; set => ps.m_Loop = value; }
-			public MinMaxCurve gravityModifier { get => ps.m_GravityModifier; set => ps.m_GravityModifier = value; }
-			public MinMaxCurve startSpeed { get => ps.m_StartSpeed; set => ps.m_StartSpeed = value; }
+			public float duration => 5f;
+			public MinMaxCurve gravityModifier { set { } }
 		}
 
+		// A view on the system, as in Unity: setting a value on a copy changes the system.
 		public struct EmissionModule
 		{
 			readonly ParticleSystem ps;
 			internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
-			public bool enabled { get => ps.m_EmissionEnabled; set => ps.m_EmissionEnabled = value; }
 			public MinMaxCurve rateOverTime { get => ps.m_RateOverTime; set => ps.m_RateOverTime = value; }
-			public int burstCount => ps.m_Bursts.Count;
 			public Burst GetBurst(int index) => index < ps.m_Bursts.Count ? ps.m_Bursts[index] : new Burst(0, 30);
 			public void SetBurst(int index, Burst burst)
 			{
@@ -227,63 +195,50 @@ namespace UnityEngine
 
 		public struct ShapeModule
 		{
-			readonly ParticleSystem ps;
-			internal ShapeModule(ParticleSystem ps) { this.ps = ps; }
-			public float radius { get => ps.m_Radius; set => ps.m_Radius = value; }
+			public float radius { set { } }
 		}
 
-		[SerializeField] float m_Duration = 5f;
-		[SerializeField] bool m_Loop = true;
-		[SerializeField] bool m_EmissionEnabled = true;
-		[SerializeField] MinMaxCurve m_GravityModifier, m_StartSpeed = 5f, m_RateOverTime = 10f;
-		[SerializeField] float m_Radius = 1f;
-		[SerializeField] List<Burst> m_Bursts = new List<Burst>();
+		MinMaxCurve m_RateOverTime = 10f;
+		List<Burst> m_Bursts = new List<Burst>();
 		public Color startColor = Color.white;
+		public float startSpeed;
 		[NonSerialized] bool playing;
-		[NonSerialized] int particles;
 
-		public MainModule main => new MainModule(this);
+		public MainModule main => new MainModule();
 		public EmissionModule emission => new EmissionModule(this);
-		public ShapeModule shape => new ShapeModule(this);
-		public float startSpeed { get => m_StartSpeed.constant; set => m_StartSpeed = value; }
+		public ShapeModule shape => new ShapeModule();
 		public bool isPlaying => playing;
-		public int particleCount => particles;
 
-		// Play, Stop and Clear act on the child systems too (Unity's withChildren = true).
-		public void Play() { foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) { p.playing = true; p.particles = 1; } }
-		public void Stop() { foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) p.playing = false; }
-		public void Clear() { foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) p.particles = 0; }
+		// Play and Stop act on the child systems too (Unity's withChildren = true).
+		public void Play() { foreach (var p in gameObject.GetComponentsInChildren<ParticleSystem>(true)) p.playing = true; }
+		public void Stop() { foreach (var p in gameObject.GetComponentsInChildren<ParticleSystem>(true)) p.playing = false; }
+		public void Clear() { }
 	}
 
 	public class Animation : Behaviour
 	{
-		[NonSerialized] string clip;
-		public bool isPlaying => clip != null;
-		public bool IsPlaying(string name) => clip == name;
-		public bool Play() { clip = clip ?? ""; return true; }
-		public bool Play(string animation) { clip = animation ?? ""; return true; }
-		public void Stop() { clip = null; }
+		public bool Play() => true;
+		public bool Play(string animation) => true;
+		public void Stop() { }
 	}
 
 	public class Camera : Behaviour
 	{
-		public float orthographicSize = 5f;
-
 		// The first enabled camera on an active object tagged "MainCamera".
 		public static Camera main
 		{
 			get
 			{
-				foreach (Camera c in FindObjectsOfType<Camera>())
+				foreach (Camera c in Engine.LiveObjectsOf(typeof(Camera)))
 					if (c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera")) return c;
 				return null;
 			}
 		}
 
-		// Orthographic mapping around the camera's position (no rotation): screen centre = camera x/y, z = distance in front.
+		// Orthographic mapping (size 5) around the camera's position (no rotation): screen centre = camera x/y, z = distance in front.
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
-			float unit = 2f * orthographicSize / Screen.height;
+			float unit = 10f / Screen.height;
 			Vector3 c = transform.position;
 			return new Vector3(c.x + (p.x - Screen.width / 2f) * unit, c.y + (p.y - Screen.height / 2f) * unit, c.z + p.z);
 		}
@@ -291,7 +246,7 @@ namespace UnityEngine
 
 	public static class GUIUtility
 	{
-		public static string systemCopyBuffer { get; set; } = "";
+		public static string systemCopyBuffer;
 	}
 
 	public static class SystemInfo
@@ -311,5 +266,5 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+	public enum ThreadPriority { Low = 0, High = 4 }
 }

@@ -3,19 +3,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
-		readonly byte[] data;
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
-		internal TextAsset(string name, byte[] bytes) { _name = name; data = bytes; }
-		public byte[] bytes => data;
-		public string text => new StreamReader(new MemoryStream(data), Encoding.UTF8, true).ReadToEnd();
-		public override string ToString() => text;
+		internal TextAsset(string name, string text) { _name = name; this.text = text; }
+		public string text { get; }
 	}
 
 	public static class Resources
@@ -26,16 +20,14 @@ namespace UnityEngine
 
 		static Object Load(string path, Type type)
 		{
-			if (assets.TryGetValue(path, out Object asset)) return type.IsInstanceOfType(asset) ? asset : null;
-			var prefab = Engine.LoadPrefab(path);
-			if (prefab != null)
-				return type.IsAssignableFrom(typeof(GameObject)) ? prefab : typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : null;
+			Object asset = assets.TryGetValue(path, out Object a) ? a : Engine.LoadPrefab(path);
+			if (asset != null) return type.IsInstanceOfType(asset) ? asset : null;
 			if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
 			string dir = Path.Combine(Application.dataPath, "Resources", Path.GetDirectoryName(path) ?? "");
 			if (!Directory.Exists(dir)) return null;
 			string name = Path.GetFileName(path);
 			foreach (var f in Directory.GetFiles(dir, name + ".*"))
-				if (Path.GetFileNameWithoutExtension(f) == name) return new TextAsset(name, File.ReadAllBytes(f));
+				if (Path.GetFileNameWithoutExtension(f) == name) return new TextAsset(name, File.ReadAllText(f));
 			return null;
 		}
 	}

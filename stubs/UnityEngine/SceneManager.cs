@@ -4,26 +4,19 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		internal string sceneName;
-		bool done;
 		public bool allowSceneActivation { get; set; } = true;
-		public bool isDone => done;
-		public float progress => done ? 1f : 0.9f;
-		internal void Complete() => done = true;
+		public bool isDone { get; internal set; }
 	}
 }
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single = 0, Additive = 1 }
+	public enum LoadSceneMode { Single = 0 }
 
-	public struct Scene
-	{
-		public string name { get; }
-		internal Scene(string name) { this.name = name; }
-	}
+	public struct Scene { }
 
 	public static class SceneManager
 	{
@@ -37,7 +30,7 @@ namespace UnityEngine.SceneManagement
 			return op;
 		}
 
-		internal static void RaiseLoaded(Scene scene) => sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
+		internal static void RaiseLoaded() => sceneLoaded?.Invoke(new Scene(), LoadSceneMode.Single);
 		internal static void Reset() => sceneLoaded = null;
 	}
 }

@@ -1,8 +1,8 @@
 public interface GameSubscriber
 {
-	void gameStart();
-	void gameContinue();
-	void gameOver();
-	void onGame();
-	void offGame();
+    void gameStart();
+    void gameContinue();
+    void gameOver();
+    void onGame();
+    void offGame();
 }

@@ -69,7 +69,10 @@ public class ThemeItem : MonoBehaviour
             }
         }
         status = THEME_STATUS.CURRENT;
-        if (sound) SoundManager.instance.PlaySelect();
+        if (sound)
+        {
+            SoundManager.instance.PlaySelect();
+        }
         PlayerPrefs.SetInt("selected_theme", id);
     }
 

@@ -14,7 +14,7 @@ public enum Available
 public class FirebaseSDK : MonoBehaviour
 {
 	public static FirebaseSDK instance;
-	public static Available firebaseStatus = Available.UNKNOWN;
+	public static Available firebaseStatus;
 
 	public DatabaseReference db;
 	public FirebaseAuth auth;
