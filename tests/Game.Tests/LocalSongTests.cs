@@ -99,6 +99,23 @@ public class LocalSongTests : FreshEngine
 		Assert.False(PlayerPrefs.HasKey("bestscore" + mp3));
 	}
 
+	// click100.mp3 (6 s of 1 kHz clicks at 100 bpm, encoded by lame at 16 kHz mono 16 kbps) imports with its tempo; the ball hops to it.
+	[Fact]
+	public void ImportedClickTrackKeepsItsTempo()
+	{
+		string sd = Storage(1)[0];
+		File.Copy(Path.Combine(AppContext.BaseDirectory, "click100.mp3"), Path.Combine(sd, "My-Road_Song.mp3"), true);
+		Boot();
+		Host("click " + List + "Button1");
+		Host("wait 1");
+		Host("click " + Items + "ItemFile(Clone)");
+		Host("click " + Selector + "Window/Confirm/Buttons/Yes");
+		Host("wait 5");
+		float bpm = float.Parse(File.ReadAllLines(Path.Combine(dataPath, "songlocal.csv"))[1].Split(',')[2]);
+		Assert.InRange(bpm, 95, 105);
+		Assert.Equal(60f / bpm, Spawner.s.jumpTime, 3);
+	}
+
 	// The import for Price_Upload_Song (100) diamonds: paid on Yes, or the shop asks for the diamonds missing.
 	[Theory]
 	[InlineData(130, null, 30)]
