@@ -35,10 +35,15 @@ public class AnalyticsTests : FreshEngine
 		Assert.Equal("Normal", p["stage"]);
 		string started = Properties["song_start"];
 		Assert.Equal(names.Count(n => n == "song_start").ToString(), started);
+		Do(() => CoreData.SetOpenSong("Neon_Lights.mp3"));
 
 		Restart();
 		Boot();
 		Assert.Equal(started, Properties["song_start"]);
+		Assert.Equal("2", Properties["song_buy"]);
+		Host("click Canvas/DailyGift(Clone)/Window/Claim");
+		EngineHost.Run(2);
+		Assert.Equal(TextAt("Canvas/TopBar/Diamonds/Count"), Properties["cown"]);
 	}
 
 	[Fact]

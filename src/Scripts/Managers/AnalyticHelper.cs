@@ -35,6 +35,7 @@ public class AnalyticHelper : MonoBehaviour
   void Start()
   {
     userProperties.InitProperties();
+    RemoteFilesData.instance.onSongListLoaded += userProperties.Update_song_buy;
   }
 
   void Update()
@@ -228,7 +229,7 @@ public class AnalyticHelper : MonoBehaviour
   public static void Currency_Income(Income_Type type, int amount)
   {
     FirebaseAnalytics.LogEvent("currency_income", Param("type", type.ToString()), Param("amount", amount));
-    Count(p => p.Update_cown());
+    SetUserProperty(UserProperties.KEY_cown, (CoreData.instance.GetDiamonds() + amount).ToString());
   }
 
   public static void IAP_Impression()
