@@ -89,7 +89,8 @@ public static class HomeScene
 		list.localCfg = new SongItemCfg { color = Color.green };
 	}
 
-	// One song row: name; best score and stars (open), price (locked); its button runs SongItem.ItemClick, Preview ItemPlaySong.
+	// One song row: name; best score and stars (open), price (locked: with the button in it, or Desc instead when the song opens
+	// by level); its button runs SongItem.ItemClick, Preview ItemPlaySong.
 	static GameObject SongItem(string name, Transform parent, SONGTYPE type)
 	{
 		GameObject go = Obj(name, parent, false);
@@ -98,7 +99,9 @@ public static class HomeScene
 		s.itemBg = go.AddComponent<Image>();
 		s.nameText = Text("Name", go.transform);
 		s.bestScoreText = Text("Best", go.transform, "", type == SONGTYPE.OPEN);
-		s.priceText = Text("Text", Obj("Price", go.transform, type == SONGTYPE.LOCK).transform);
+		Transform price = Obj("Price", go.transform, type == SONGTYPE.LOCK).transform;
+		s.priceText = Text("Text", price);
+		if (type == SONGTYPE.LOCK) s.descText = Text("Desc", go.transform, "", false);
 		s.star1 = Obj("Star1", go.transform, false);
 		s.star2 = Obj("Star2", go.transform, false);
 		s.star3 = Obj("Star3", go.transform, false);
@@ -111,7 +114,7 @@ public static class HomeScene
 		// Open rows: your rank among friends for the song (shown once friends are loaded), opening its board.
 		if (type == SONGTYPE.OPEN) s.rankPanel = Call(Button("Rank", go.transform, "--"), s, "ShowBoard").gameObject;
 		string label = type == SONGTYPE.OPEN ? "PLAY" : type == SONGTYPE.VIDEO ? "FREE" : null;
-		Button b = Button("Button", go.transform, label);
+		Button b = Button("Button", type == SONGTYPE.LOCK ? price : go.transform, label);
 		if (label != null) Label(b, label);
 		s.buttonBg = b.GetComponent<Image>();
 		Call(b, s, "ItemClick");

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class BallThemeTests : FreshEngine
@@ -32,6 +33,16 @@ public class BallThemeTests : FreshEngine
 		EngineHost.Run(3);
 		Assert.Equal("Theme1", EngineHost.ActiveSceneName);
 		Assert.Equal("3", Find("Ball/Sphere").GetComponent<MeshRenderer>().sharedMaterial.name);
+
+		// A new launch: the items show the bought theme open and selected, the others as saved.
+		Restart();
+		Boot();
+		Host("click Canvas/Bottom/Balls");
+		Assert.False(Find(Themes + "Theme2/Lock").activeSelf);
+		Assert.True(Find(Themes + "Theme2/Select").activeSelf);
+		Assert.False(Find(Themes + "Theme1/Select").activeSelf);
+		Assert.True(Find(Themes + "Theme3/Lock/Buy").activeInHierarchy);
+		Assert.Equal("300", Find(Themes + "Theme3/Lock/Buy/Text").GetComponent<Text>().text);
 	}
 
 	// ",id," lists in prefs "balls"/"themes": 0 always open, an id not matched inside another, opening once; opening

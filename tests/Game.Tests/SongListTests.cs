@@ -30,7 +30,7 @@ public class SongListTests : FreshEngine
 		Boot();
 		Assert.Equal("50", Find(List + "LockedItem(Clone)/Price/Text").GetComponent<Text>().text);
 
-		Host("click " + List + "LockedItem(Clone)/Button");
+		Host("click " + List + "LockedItem(Clone)/Price/Button");
 		Assert.Equal(10, CoreData.instance.GetDiamonds());
 		Assert.Equal(SONGTYPE.OPEN, CoreData.GetSongType("Neon_Lights.mp3", "LOCK"));
 		EngineHost.Run(5);
@@ -44,7 +44,7 @@ public class SongListTests : FreshEngine
 	public void WithTooFewDiamondsTheShopOpensAndTheSongStaysLocked()
 	{
 		Boot();
-		Host("click " + List + "LockedItem(Clone)/Button");
+		Host("click " + List + "LockedItem(Clone)/Price/Button");
 		EngineHost.Run(1);
 		Assert.Equal(LocalizationManager.instance.GetLocalizedValue("NEED_MORE_DIAMONDS").Replace("{0}", "35"), Shop.instance.title.text);
 		Assert.Equal(15, CoreData.instance.GetDiamonds());
@@ -122,9 +122,15 @@ public class SongListTests : FreshEngine
 	[Fact]
 	public void TheLevelUpThatReachesASongsUnlockLevelOffersItToPlayNext()
 	{
+		SetRemoteConfig(new Dictionary<string, object> { { "Enable_SongAchievement", 1 } });
 		PlayerPrefs.SetInt("GameLevel", 2);
 		PlayerPrefs.SetInt("isAutoPlay", 1);
 		Boot();
+		// With the switch on, the row says its level instead of a price, and offers no buy.
+		SongItem row = Row("Sky_Climb.mp3");
+		Assert.Equal("Reach level 3 to unlock", row.descText.text);
+		Assert.True(row.descText.gameObject.activeInHierarchy);
+		Assert.False(row.buttonBg.gameObject.activeInHierarchy);
 		Host("click Canvas/Home/Play");
 		EngineHost.Run(5);
 		Host("press 360 640");

@@ -12,7 +12,18 @@ public class ThemeItem : MonoBehaviour
     public Image[] images;
     private void OnEnable()
     {
-
+        if (CoreData.IsOpenTheme(id))
+        {
+            UnlockTheme();
+        }
+        if (PlayerPrefs.GetInt("selected_theme") == id)
+        {
+            SelectTheme(false);
+        }
+        else
+        {
+            UnSelect();
+        }
     }
 	public void SetColor(float alpha){
 		for (int i = 0; i < texts.Length; i++) {
