@@ -11,7 +11,8 @@ public static class Prefabs
 	{
 		Both("MessagePopup", MessagePopup);
 		Both("DailyGift", DailyGift);
-		Both("Tips", Tips);
+		EngineHost.RegisterPrefab("Prefabs1/Tips", () => Tips(true));
+		EngineHost.RegisterPrefab("Prefabs/Tips", () => Tips(false));
 		Both("LeaderBoard", PrefabsLeaderboard.LeaderBoard);
 		Both("LanguageSelection", PrefabsSettings.LanguageSelection);
 		Both("Credit", PrefabsSettings.Credit);
@@ -77,12 +78,13 @@ public static class Prefabs
 		return g.gameObject;
 	}
 
-	// Shown while a song downloads from Home (style 2, no close button) or from the tips button (style 1).
-	static GameObject Tips()
+	// Shown while a song downloads from Home (style 2, no close button) or from the tips button (style 1); the old
+	// art switches a title per style, the new art (Prefabs1) has one title.
+	static GameObject Tips(bool newArt)
 	{
 		Transform w = Popup("Tips", out Tips t);
-		t.title1 = Label(Text("Title1", w), "TIPS").gameObject;
-		t.title2 = Label(Text("Title2", w), "LOADING").gameObject;
+		t.title1 = Label(Text(newArt ? "Title" : "Title1", w), "TIPS").gameObject;
+		if (!newArt) t.title2 = Label(Text("Title2", w), "LOADING").gameObject;
 		Label(Text("Text", w), "TIP_TEXT");
 		t.closeBtn = Call(Label(Button("Close", w, ""), "CLOSE"), t, "Close").gameObject;
 		return t.gameObject;

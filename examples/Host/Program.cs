@@ -1,11 +1,11 @@
 // Host: starts the game at its first scene (Init) and runs the loop on commands read from standard input, one a line:
-// wait <seconds> | click <path> [<Component>.<Method> [arg]] | press <x> <y> | move <x> <y> | release | show | quit.
+// wait <seconds> | click <path> (the Button's onClick) | press <x> <y> | move <x> <y> | release | pause | resume
+// (OnApplicationPause(true/false), then a frame) | show (texts, buttons, the ball's and blocks' positions) | quit.
 // Paths are object names from a root joined by '/'; "Name#2" is the second of siblings sharing a name (as show prints).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -46,6 +46,8 @@ public static class Program
 			case "press": EngineHost.PointerDown(float.Parse(a[1], Inv), float.Parse(a[2], Inv)); EngineHost.Frame(); break;
 			case "move": EngineHost.PointerMove(float.Parse(a[1], Inv), float.Parse(a[2], Inv)); EngineHost.Frame(); break;
 			case "release": EngineHost.PointerUp(); EngineHost.Frame(); break;
+			case "pause": EngineHost.Pause(true); EngineHost.Frame(); break;
+			case "resume": EngineHost.Pause(false); EngineHost.Frame(); break;
 			case "show": Show(); break;
 			case "quit": EngineHost.Quit(); return false;
 			default: Console.WriteLine("error: unknown command " + a[0]); break;
@@ -53,47 +55,16 @@ public static class Program
 		return true;
 	}
 
-	// click <path> | click <path> <Component>.<Method> [arg]; the path may hold spaces ("Scroll View").
+	// click <path>; the path may hold spaces ("Scroll View").
 	static void Click(string[] a)
 	{
-		var call = new Regex(@"^[A-Za-z_]\w*\.[A-Za-z_]\w*$");
-		int m = a.Length - 1;
-		if (m >= 2 && !call.IsMatch(a[m]) && call.IsMatch(a[m - 1])) m--;
-		if (m < 2 || !call.IsMatch(a[m])) m = a.Length;
-		string path = string.Join(" ", a, 1, m - 1);
+		string path = string.Join(" ", a, 1, a.Length - 1);
 		GameObject go = Find(path);
 		if (go == null) { Console.WriteLine("error: no object " + path); return; }
-		if (m == a.Length)
-		{
-			Button b = go.GetComponent<Button>();
-			if (b == null) Console.WriteLine("error: no Button on " + path);
-			else if (!go.activeInHierarchy) Console.WriteLine("error: " + path + " is not active");
-			else b.onClick.Invoke();
-			return;
-		}
-		string[] cm = a[m].Split('.');
-		string arg = m + 1 < a.Length ? a[m + 1] : null;
-		Component target = null;
-		foreach (Component c in go.GetComponents<Component>())
-			for (Type t = c.GetType(); t != null && target == null; t = t.BaseType)
-				if (t.Name == cm[0]) target = c;
-		if (target == null) { Console.WriteLine("error: no " + cm[0] + " on " + path); return; }
-		MethodInfo best = null;
-		foreach (MethodInfo mi in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
-			if (mi.Name == cm[1] && mi.GetParameters().Length == (arg == null ? 0 : 1)
-				&& (best == null || best.DeclaringType.IsAssignableFrom(mi.DeclaringType))) best = mi;
-		if (best == null)
-			foreach (MethodInfo mi in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
-				if (mi.Name == cm[1] && arg == null && mi.GetParameters().Length == 1 && mi.GetParameters()[0].IsOptional) best = mi;
-		if (best == null) { Console.WriteLine("error: no method " + a[m] + (arg == null ? "()" : "(arg)")); return; }
-		object[] args = new object[best.GetParameters().Length];
-		if (arg != null)
-		{
-			Type pt = best.GetParameters()[0].ParameterType;
-			args[0] = pt.IsEnum ? Enum.Parse(pt, arg, true) : Convert.ChangeType(arg, pt, Inv);
-		}
-		else if (args.Length == 1) args[0] = best.GetParameters()[0].DefaultValue;
-		best.Invoke(target, args);
+		Button b = go.GetComponent<Button>();
+		if (b == null) Console.WriteLine("error: no Button on " + path);
+		else if (!go.activeInHierarchy) Console.WriteLine("error: " + path + " is not active");
+		else b.onClick.Invoke();
 	}
 
 	public static GameObject Find(string path)
@@ -141,6 +112,9 @@ public static class Program
 		if (text != null) Console.WriteLine(path + ": " + text.text.Replace("\n", "\\n"));
 		TextMesh mesh = t.GetComponent<TextMesh>();
 		if (mesh != null) Console.WriteLine(path + ": " + mesh.text.Replace("\n", "\\n"));
+		if (t.GetComponent<Button>() != null) Console.WriteLine(path + " [button]");
+		if (t.GetComponent<Ball>() != null || t.GetComponent<Block>() != null)
+			Console.WriteLine(path + " at x=" + t.position.x.ToString("0.00", Inv) + " y=" + t.position.y.ToString("0.00", Inv));
 		var children = new List<Transform>();
 		foreach (Transform ch in t) children.Add(ch);
 		foreach (Transform ch in children) Show(ch, path + "/" + Name(ch, children));

@@ -98,7 +98,9 @@ public class LeaderboardTests : FreshEngine
 		Assert.Equal(1L, Db("Users/" + id + "/level"));
 		Assert.Equal("1.0", Db("Users/" + id + "/version"));
 		Assert.NotNull(Db("Users/" + id + "/lastDate"));
-		Assert.Equal(1L, ((Dictionary<string, object>)Json.Deserialize((string)Db("Users/" + id + "/gameData")))["bonus_fb_login"]);
+		// The backup taken at the login, before the reward: the diamonds shown (never saved yet: Diamond_Init).
+		var gameData = (Dictionary<string, object>)Json.Deserialize((string)Db("Users/" + id + "/gameData"));
+		Assert.Equal((1L, (long)diamonds), ((long)gameData["bonus_fb_login"], (long)gameData["diamonds"]));
 		Assert.Equal(diamonds + 20, CoreData.instance.GetDiamonds());
 		Assert.False(Find(Board + "Window/Login").activeInHierarchy);
 

@@ -99,16 +99,21 @@ public class LocalSongTests : FreshEngine
 		Assert.False(PlayerPrefs.HasKey("bestscore" + mp3));
 	}
 
-	// The import for Price_Upload_Song (100) diamonds: paid on Yes, or the shop asks for the diamonds missing.
+	// The import for Price_Upload_Song (100) diamonds, offered past the free and the video imports (two local songs):
+	// paid on Yes, or, when diamonds went on something else since the list was built, the shop asks for those missing.
 	[Theory]
 	[InlineData(130, null, 30)]
 	[InlineData(15, "You need 85 more diamonds", 15)]
 	public void ImportForDiamondsPaysThePriceOrOpensTheShop(int diamonds, string shopTitle, int left)
 	{
 		Storage(1);
-		PlayerPrefs.SetInt("diamonds", diamonds);
+		string csv = "Path,Name,BMP,StartTime,Diamonds,Type,MP3 version";
+		foreach (string song in new[] { "A", "B" }) csv += "\n" + Util.Base64Encode("/music/" + song + ".mp3") + "," + Util.Base64Encode(song) + ",120,0,0,OPEN,0";
+		File.WriteAllText(Path.Combine(dataPath, "songlocal.csv"), csv);
+		PlayerPrefs.SetInt("diamonds", 130);
 		Boot();
-		Host("click Canvas/Home/SongList SongList.UploadButton_Click 3");
+		CoreData.instance.SetDiamonds(diamonds);
+		Host("click " + List + "Button3");
 		Host("wait 1");
 		if (shopTitle != null)
 		{
@@ -162,12 +167,9 @@ public class LocalSongTests : FreshEngine
 		Host("click " + List + "Button1");
 		Host("wait 1");
 		Assert.Empty(Titles());
-		for (int i = 0; i < 2; i++)
-		{
-			Host("click " + Selector.TrimEnd('/') + " FileSelector.Up_Click");
-			Host("wait 1");
-			Assert.Equal(titles, Titles());
-			Assert.False(Find(Selector + "Window/Up").activeSelf);
-		}
+		Host("click " + Selector + "Window/Up");
+		Host("wait 1");
+		Assert.Equal(titles, Titles());
+		Assert.False(Find(Selector + "Window/Up").activeSelf);
 	}
 }

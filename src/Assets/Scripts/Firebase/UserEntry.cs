@@ -203,7 +203,7 @@ public class UserEntry
 		gdata["noads"] = PlayerPrefs.GetInt("noads");
 		gdata["bonus_fb_login"] = PlayerPrefs.GetInt("bonus_fb_login");
 		gdata["bonus_sharing"] = PlayerPrefs.GetInt("bonus_sharing");
-		gdata["diamonds"] = PlayerPrefs.GetInt("diamonds");
+		gdata["diamonds"] = PlayerPrefs.GetInt("diamonds", RemoteCfg.GetInt(RemoteCfg.Key.Diamond_Init));
 		gdata["themes"] = PlayerPrefs.GetString("themes");
 		gdata["selected_theme"] = PlayerPrefs.GetInt("selected_theme");
 		gdata["balls"] = PlayerPrefs.GetString("balls");
