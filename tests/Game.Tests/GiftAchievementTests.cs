@@ -15,10 +15,10 @@ public class GiftAchievementTests : FreshEngine
 	[Fact]
 	public void DailyGiftOnceADayAndAReachedAchievementIsClaimedFromTheList()
 	{
-		PlayerPrefs.SetInt("retry", 50);
+		PlayerPrefs.SetInt("retry", 100);
 		Boot();
 		int start = Diamonds();
-		Assert.Equal("2", TextAt("Canvas/Bottom/Achievements/Badge/Text"));
+		Assert.Equal("3", TextAt("Canvas/Bottom/Achievements/Badge/Text"));
 		Host("click " + Gift + "Claim");
 		Assert.Equal(start + 20, Diamonds());
 		Assert.False(Find(Gift + "Claim").activeSelf);
@@ -33,18 +33,26 @@ public class GiftAchievementTests : FreshEngine
 		EngineHost.Run(0.1f);
 		Assert.Equal("Log in with Facebook", TextAt(List + "Item(Clone)/Title"));
 		Assert.Equal("Retry 50 times", TextAt(List + "Item(Clone)#2/Title"));
-		Assert.Equal("<color='#00F8FE'>0</color>/100", TextAt(List + "Item(Clone)#3/Status/Text"));
+		Assert.Equal("<color='#00F8FE'>0</color>/100", TextAt(List + "Item(Clone)#4/Status/Text"));
 		Host("click " + List + "Item(Clone)#2/Claim");
 		Assert.Equal(start + 40, Diamonds());
 		Assert.True(Find(List + "Item(Clone)#2/Claimed").activeSelf);
 		Assert.False(Find(List + "Item(Clone)#2/Claim").activeSelf);
 		Assert.Equal((int)AchievementStatus.RECEIVED, PlayerPrefs.GetInt("achie_RETRY_50"));
+		// Reopened, the list is sorted again: the reused rows show their own achievement's state.
+		Host("click Canvas/Achievements/Close");
+		Host("click Canvas/Bottom/Achievements");
+		Assert.Equal("Retry 100 times", TextAt(List + "Item(Clone)#2/Title"));
+		Assert.True(Find(List + "Item(Clone)#2/Claim").activeSelf);
+		Assert.False(Find(List + "Item(Clone)#2/Claimed").activeSelf);
+		Assert.Equal("Retry 50 times", TextAt(List + "Item(Clone)#3/Title"));
+		Assert.True(Find(List + "Item(Clone)#3/Claimed").activeSelf);
 
 		Restart();
 		Boot();
 		Assert.Null(Find("Canvas/DailyGift(Clone)"));
 		Assert.Equal(AchievementStatus.RECEIVED, AchievementObj.GetByType(AchievementType.RETRY_50).status);
-		Assert.Equal("1", TextAt("Canvas/Bottom/Achievements/Badge/Text"));
+		Assert.Equal("2", TextAt("Canvas/Bottom/Achievements/Badge/Text"));
 	}
 
 	[Fact]
@@ -135,5 +143,17 @@ public class GiftAchievementTests : FreshEngine
 		Do(() => AchievementObj.CheckTypes(AchievementType.RETRY_50));
 		Assert.Equal(AchievementStatus.RECEIVED, AchievementObj.GetByType(AchievementType.RETRY_50).status);
 		Assert.Null(Find("Canvas/AchievementPopUp(Clone)"));
+
+		// Perfect landings in a row: the best streak is kept, ten of them reach "Make 10 perfect hits" in the game.
+		Host("click Canvas/Home/Play");
+		EngineHost.Run(5);
+		Steer(0, 5);
+		Steer(1.2f, 1);
+		Steer(0, 1);
+		Assert.Equal(5, AchievementObj.GetByType(AchievementType.PERFECT_10).current);
+		Steer(0, 9);
+		Assert.Equal("Make 10 perfect hits", TextAt("Canvas/OverlayCanvas/AchievementPopUp(Clone)/Window/Name"));
+		Host("click Canvas/OverlayCanvas/AchievementPopUp(Clone)/Window/Claim");
+		Assert.Equal(start + 70, Diamonds());
 	}
 }

@@ -126,20 +126,40 @@ public class ShopAdsTests : FreshEngine
 		Assert.Equal(banner, AdsManager.instance.GetBannerStatus());
 	}
 
-	// RateAtPlayCount 5, RateAtScore 1000 (first ask), RateAtScore2 3000 (after one "later"); 99: never again.
-	[Theory]
-	[InlineData(5, 1001, 0, true)]
-	[InlineData(4, 1001, 0, false)]
-	[InlineData(5, 1000, 0, false)]
-	[InlineData(5, 1001, 1, false)]
-	[InlineData(5, 3001, 1, true)]
-	[InlineData(5, 3001, 99, false)]
-	public void RateUsOpensOnHomeAtThePlayCountAndBestScore(int plays, int best, int rateLater, bool opens)
+	// Games played from Home, each landing that many centred blocks (2 + 3 + 4 + ... points) and falling, back Home
+	// from the results, where the rate-us check runs.
+	static void PlayGames(int games, int landings)
 	{
-		PlayerPrefs.SetInt("PlayCount", plays);
-		PlayerPrefs.SetInt("bestscoreMorning_Run.mp3", best);
+		OpenGame();
+		for (int i = 0; i < games; i++)
+		{
+			if (i > 0) Host("click Canvas/Home/Play");
+			EngineHost.Run(5);
+			Steer(0, landings);
+			Steer(10, 1);
+			Host("release");
+			Host("click Canvas/ContinueUI(Clone)/Cancel");
+			EngineHost.Run(1);
+			Host("click Canvas/GameCompleted/Menu");
+			EngineHost.Run(3);
+		}
+	}
+
+	// RateAtPlayCount 2, RateAtScore 5 (first ask), RateAtScore2 9 (after one "later"); 99: never again. In level mode
+	// the best score is the total.
+	[Theory]
+	[InlineData(2, 3, 0, true)]
+	[InlineData(1, 3, 0, false)]
+	[InlineData(2, 2, 0, false)]
+	[InlineData(2, 3, 1, false)]
+	[InlineData(2, 4, 1, true)]
+	[InlineData(2, 4, 99, false)]
+	public void RateUsOpensOnHomeAtThePlayCountAndBestScore(int games, int landings, int rateLater, bool opens)
+	{
+		SetRemoteConfig(new Dictionary<string, object> { { "RateAtPlayCount", 2 }, { "RateAtScore", 5 }, { "RateAtScore2", 9 } });
 		PlayerPrefs.SetInt("RateLater", rateLater);
-		Boot();
+		PlayGames(games, landings);
+		Assert.Equal("Home", EngineHost.ActiveSceneName);
 		Assert.Equal(opens, Find("Canvas/RateUs(Clone)") != null);
 	}
 
@@ -149,9 +169,8 @@ public class ShopAdsTests : FreshEngine
 	[InlineData("DontAsk", 99, false)]
 	public void RateUsButtonsSetWhetherToAskAgain(string button, int rateLater, bool opensStore)
 	{
-		PlayerPrefs.SetInt("PlayCount", 5);
-		PlayerPrefs.SetInt("bestscoreMorning_Run.mp3", 1001);
-		Boot();
+		SetRemoteConfig(new Dictionary<string, object> { { "RateAtPlayCount", 1 }, { "RateAtScore", 5 } });
+		PlayGames(1, 3);
 		Host("click Canvas/RateUs(Clone)/Window/" + button);
 		EngineHost.Run(1);
 		Assert.Null(Find("Canvas/RateUs(Clone)"));

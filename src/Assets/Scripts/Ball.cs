@@ -95,6 +95,8 @@ public class Ball : MonoBehaviour
 									perfectCount++;
 									if (perfectCount > 10)
 										perfectCount = 10;
+									PlayerPrefs.SetInt("perfect_count", Mathf.Max(perfectCount, PlayerPrefs.GetInt("perfect_count", 0)));
+									AchievementObj.CheckTypes(new[] { AchievementType.PERFECT_10 });
 									isTouchCombo = true;
 								}
 								else

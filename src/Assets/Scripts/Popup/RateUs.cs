@@ -28,7 +28,7 @@ public class RateUs : PopupUI {
 			if(isRate1 == true || isRate2 == true) {
 				foreach(Item song in RemoteFilesData.instance.songList.Values) {
 					if(CoreData.GetSongType(song.path, song.type) == SONGTYPE.OPEN) {
-						int bestscore = PlayerPrefs.GetInt("bestscore"+song.path,0);
+						int bestscore = CoreData.GetBestScore(song.path);
 						if((bestscore > RemoteCfg.GetInt(RemoteCfg.Key.RateAtScore) && isRate1) || (bestscore > RemoteCfg.GetInt(RemoteCfg.Key.RateAtScore2) && isRate2)) {
 							Util.ShowPopUp("RateUs");
 							break;

@@ -40,6 +40,7 @@ public class AchievementItem : MonoBehaviour
         diamondText.transform.parent.gameObject.SetActive(true);
         icon.sprite = obj.icon;
         claimBtn.gameObject.SetActive(false);
+        claimedBtn.gameObject.SetActive(false);
         if ((obj.status == AchievementStatus.LOCK || obj.status == AchievementStatus.UNLOCK) && obj.value > 0)
         {
             if (obj.current == obj.value)
