@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class BallThemeTests : FreshEngine
@@ -42,7 +41,7 @@ public class BallThemeTests : FreshEngine
 		Assert.True(Find(Themes + "Theme2/Select").activeSelf);
 		Assert.False(Find(Themes + "Theme1/Select").activeSelf);
 		Assert.True(Find(Themes + "Theme3/Lock/Buy").activeInHierarchy);
-		Assert.Equal("300", Find(Themes + "Theme3/Lock/Buy/Text").GetComponent<Text>().text);
+		Assert.Equal("300", TextAt(Themes + "Theme3/Lock/Buy/Text"));
 	}
 
 	// ",id," lists in prefs "balls"/"themes": 0 always open, an id not matched inside another, opening once; opening
