@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Firebase.Database;
 using Facebook.Unity;
 using Firebase.Auth;
+using Firebase.Extensions;
 
 public class CoreUser : MonoBehaviour {
     public static CoreUser instance;
@@ -35,9 +36,10 @@ public class CoreUser : MonoBehaviour {
 
     private void GetStats()
     {
-        FirebaseSDK.instance.db.Child("Users").GetValueAsync().ContinueWith(task => {
-            if (task.IsFaulted)
+        FirebaseSDK.instance.db.Child("Users").GetValueAsync().ContinueWithOnMainThread(task => {
+            if (task.IsFaulted || task.IsCanceled)
             {
+                Debug.Log(task.IsFaulted ? task.Exception.ToString() : "Canceled");
             }
             else if (task.IsCompleted)
             {
@@ -56,9 +58,9 @@ public class CoreUser : MonoBehaviour {
         alldt += ",lastDate";
         alldt += ",lang";
         alldt += ",version";
+        alldt += ",Diamonds";
         alldt += ",Retry";
         alldt += ",Revive";
-        alldt += ",Diamonds";
         alldt += ",PerfectCount";
         alldt += ",SelectedTheme";
         alldt += "\n";
@@ -124,7 +126,11 @@ public class CoreUser : MonoBehaviour {
                         alldt += dict["selected_theme"].ToString();
                     }
                 }
+                else
+                    alldt += ",,,,,";
             }
+            else
+                alldt += ",,,,,";
             alldt += "\n";
             i++;
             if (i % 200 == 0)
@@ -216,7 +222,7 @@ public class CoreUser : MonoBehaviour {
 
         Credential credential =
     FacebookAuthProvider.GetCredential(accessToken);
-        FirebaseSDK.instance.auth.SignInWithCredentialAsync(credential).ContinueWith(task => {
+        FirebaseSDK.instance.auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(task => {
             if (task.IsCanceled || task.IsFaulted)
             {
                 SceneFader.instance.HideOverlay();
@@ -241,14 +247,14 @@ public class CoreUser : MonoBehaviour {
                 PlayerPrefs.SetInt("bonus_fb_login", 1);
 
                 Debug.Log("Try loading user data");
-                FirebaseSDK.instance.db.Child("Users").Child(user.auId).GetValueAsync().ContinueWith(task =>
+                FirebaseSDK.instance.db.Child("Users").Child(user.auId).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     Debug.Log("Try loading user data completed");
                     if (task == null || task.IsFaulted || task.IsCanceled)
                     {
                         user = null;
                         Util.ShowMessage("Can't load the user. Please restart the game!");
-                        Debug.Log(task == null ? "Task is null" : task.Exception.ToString());
+                        Debug.Log(task == null ? "Task is null" : task.IsFaulted ? task.Exception.ToString() : "Canceled");
                     }
                     else if (task.IsCompleted)
                     {
@@ -270,7 +276,7 @@ public class CoreUser : MonoBehaviour {
                             AnalyticHelper.FacebookLogin(LOGIN_TYPE.New_User);
                             Debug.Log("SaveMyProfiles");
                             StartCoroutine(SaveMyProfiles());
-                            user.createdDate = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                            user.createdDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             Debug.Log("Backup");
                             user.Backup();
                             TopBar.instance.UpdateDiamond(RemoteCfg.GetInt(RemoteCfg.Key.Diamond_LOGIN_1ST), Income_Type.ACHIEVEMENT);
@@ -349,10 +355,10 @@ public class CoreUser : MonoBehaviour {
                 int count = 0;
                 foreach (object obj in friends) {
                     Dictionary<string, object> friend = (Dictionary<string, object>)obj;
-                    FirebaseSDK.instance.db.Child("Links").Child(friend["id"].ToString()).GetValueAsync().ContinueWith(task => {
+                    FirebaseSDK.instance.db.Child("Links").Child(friend["id"].ToString()).GetValueAsync().ContinueWithOnMainThread(task => {
 		                count++;
 		                if (task == null || task.IsFaulted || task.IsCanceled) {              
-			                Debug.Log(task == null ? "Task is null" : task.Exception.ToString());
+			                Debug.Log(task == null ? "Task is null" : task.IsFaulted ? task.Exception.ToString() : "Canceled");
 		                } else if (task.IsCompleted) {
 			                DataSnapshot snapshot = task.Result;
 			                if (snapshot != null && snapshot.Value != null) {
@@ -385,11 +391,11 @@ public class CoreUser : MonoBehaviour {
             {
                 foreach (UserEntry friend in friendList)
                 {                    
-                    FirebaseSDK.instance.db.Child("Users").Child(friend.auId).GetValueAsync().ContinueWith(task => {
+                    FirebaseSDK.instance.db.Child("Users").Child(friend.auId).GetValueAsync().ContinueWithOnMainThread(task => {
                         count++;
                         if (task == null || task.IsFaulted || task.IsCanceled)
                         {
-                            Debug.Log(task == null ? "Task is null" : task.Exception.ToString());
+                            Debug.Log(task == null ? "Task is null" : task.IsFaulted ? task.Exception.ToString() : "Canceled");
                         }
                         else if (task.IsCompleted)
                         {

@@ -207,4 +207,33 @@ public class LeaderboardTests : FreshEngine
 		BoardItem me = Find(Board + "Window/Me").GetComponent<BoardItem>();
 		Assert.Equal(myRow, me.gameObject.activeSelf ? me.rankText.text : null);
 	}
+
+	// Global opened right after a login, while the friends still load: the global board still comes once they are in.
+	[Fact]
+	public void GlobalBoardOpenedWhileFriendsStillLoadStillLoads()
+	{
+		Seed(("uA", "201", "Alice", 5000), ("uB", "202", "Bob", 1200));
+		PlayerPrefs.SetInt("bestscoreTotal", 2000);
+		Boot();
+		Host("click Canvas/Home/LeaderBoard/Login");
+		while (CoreUser.instance.user == null) EngineHost.Frame();
+		Host("click Canvas/Bottom/LeaderBoard");
+		Host("click " + Board + "Window/Tabs/Global");
+		EngineHost.Run(1);
+		Host("click " + Board + "Window/Tabs/Global");
+		EngineHost.Run(1);
+		Assert.Equal(new[] { "1 Alice", "2 Me", "3 Bob" }, Rows());
+	}
+
+	// A profile picture that is not square is rounded at its own size, around its centre.
+	[Fact]
+	public void RoundingAWidePictureKeepsItsSizeAndCentre()
+	{
+		var wide = new Texture2D(40, 20);
+		for (int x = 0; x < 40; x++)
+			for (int y = 0; y < 20; y++) wide.SetPixel(x, y, Color.red);
+		Texture2D round = Util.RoundTexture(wide);
+		Assert.Equal((40, 20), (round.width, round.height));
+		Assert.Equal((Color.red, Color.red, Color.clear), (round.GetPixel(19, 9), round.GetPixel(25, 9), round.GetPixel(2, 9)));
+	}
 }

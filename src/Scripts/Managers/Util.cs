@@ -133,13 +133,13 @@ public class Util : MonoBehaviour
     float x1 = w / 2 - 1;
 
     Color[] pixel = sourceTex.GetPixels(0, 0, sourceTex.width, sourceTex.height);
-    Texture2D texture = new Texture2D(h, w);
+    Texture2D texture = new Texture2D(w, h);
     for (int i = 0; i < h * w; ++i)
     {
       int x = Mathf.FloorToInt(i / w);
       int y = Mathf.FloorToInt(i - x * w);
 
-      if (x0 * x0 >= (y - y0) * (y - y0) + (x - x1) * (x - x1))
+      if (x0 * x0 >= (y - x1) * (y - x1) + (x - y0) * (x - y0))
       {
         texture.SetPixel(y, x, pixel[i]);
       }

@@ -3,6 +3,7 @@ using UnityEngine;
 using Firebase;
 using Firebase.Auth;
 using Firebase.Database;
+using Firebase.Extensions;
 
 public enum Available
 {
@@ -36,7 +37,7 @@ public class FirebaseSDK : MonoBehaviour
 	void InitFirebase()
 	{
 		firebaseStatus = Available.UNKNOWN;
-		FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
+		FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(task =>
 		{
 			if (!task.IsFaulted && !task.IsCanceled && task.Result == DependencyStatus.Available)
 			{
@@ -49,7 +50,7 @@ public class FirebaseSDK : MonoBehaviour
 			else
 			{
 				firebaseStatus = Available.UNAVAILABLE;
-				Debug.LogError("Firebase is not available: " + (task.IsFaulted ? task.Exception.ToString() : task.Result.ToString()));
+				Debug.LogError("Firebase is not available: " + (task.IsFaulted ? task.Exception.ToString() : task.IsCanceled ? "Canceled" : task.Result.ToString()));
 			}
 		});
 	}

@@ -173,7 +173,7 @@ public class UserEntry
 		changes["/Users/" + auId +"/gameData"] = GetGameData();
 		changes["/Users/" + auId + "/lang"] = Configuration.GetLanguageID();
 		changes["/Users/" + auId + "/level"] = CoreData.GetGameLevel();
-		changes["/Users/" + auId + "/lastDate"] = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+		changes["/Users/" + auId + "/lastDate"] = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 		changes["/Users/" + auId + "/version"] = Application.version;
 		if (createdDate != null)
 		{

@@ -74,7 +74,7 @@ public class BoardItem : MonoBehaviour
             using (WWW www = new WWW(url))
             {
                 yield return www;
-                if (www.error == null)
+                if (www.error == null && photoUrl == url)
                 {
                     try
                     {

@@ -1,4 +1,5 @@
 using Firebase.Database;
+using Firebase.Extensions;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -274,11 +275,11 @@ public class BoardManager : PopupUI
                 if (CoreUser.instance.user != null)
                 {
                     //Fetch myRank
-                    FirebaseSDK.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().StartAt(myScore).LimitToFirst(maximumRankLoaded).GetValueAsync().ContinueWith(task =>
+                    FirebaseSDK.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().StartAt(myScore).LimitToFirst(maximumRankLoaded).GetValueAsync().ContinueWithOnMainThread(task =>
                     {
                         if (task == null || task.IsFaulted || task.IsCanceled || task.Result == null)
                         {
-                            HandleError(task == null ? "Task is null" : task.Exception.ToString());
+                            HandleError(task == null ? "Task is null" : task.IsFaulted ? task.Exception.ToString() : "No result");
                         }
                         else if (task.IsCompleted && task.Result != null && task.Result.ChildrenCount > 0)
                         {
@@ -297,11 +298,11 @@ public class BoardManager : PopupUI
                             if (globalList.Count < limit * 2)
                             {
                                 long rank = globalList.Count;
-                                FirebaseSDK.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().EndAt(myScore - 1).LimitToLast(limit * 2 - globalList.Count).GetValueAsync().ContinueWith(task2 =>
+                                FirebaseSDK.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().EndAt(myScore - 1).LimitToLast(limit * 2 - globalList.Count).GetValueAsync().ContinueWithOnMainThread(task2 =>
                                 {
                                     if (task2 == null || task2.IsFaulted || task2.IsCanceled)
                                     {
-                                        HandleError(task2 == null ? "Task is null" : task2.Exception.ToString());
+                                        HandleError(task2 == null ? "Task is null" : task2.IsFaulted ? task2.Exception.ToString() : "Canceled");
                                     }
                                     else if (task2.IsCompleted && task2.Result != null && task2.Result.ChildrenCount > 0)
                                     {
@@ -333,11 +334,11 @@ public class BoardManager : PopupUI
                 }
                 else
                 {
-                    FirebaseSDK.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().LimitToLast(maximumRankLoaded).GetValueAsync().ContinueWith(task2 =>
+                    FirebaseSDK.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().LimitToLast(maximumRankLoaded).GetValueAsync().ContinueWithOnMainThread(task2 =>
                     {
                         if (task2 == null || task2.IsFaulted || task2.IsCanceled)
                         {
-                            HandleError(task2 == null ? "Task is null" : task2.Exception.ToString());
+                            HandleError(task2 == null ? "Task is null" : task2.IsFaulted ? task2.Exception.ToString() : "Canceled");
                         }
                         else if (task2.IsCompleted && task2.Result != null && task2.Result.ChildrenCount > 0)
                         {
@@ -393,11 +394,11 @@ public class BoardManager : PopupUI
         {
             foreach (UserEntry entry in globalList)
             {
-                FirebaseSDK.instance.db.Child("Users").Child(entry.auId).GetValueAsync().ContinueWith(task =>
+                FirebaseSDK.instance.db.Child("Users").Child(entry.auId).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (task == null || task.IsFaulted || task.IsCanceled)
                     {
-                        HandleError(task == null ? "Task is null" : task.Exception.ToString());
+                        HandleError(task == null ? "Task is null" : task.IsFaulted ? task.Exception.ToString() : "Canceled");
                     }
                     else if (task.IsCompleted && task.Result != null)
                     {
@@ -444,7 +445,8 @@ public class BoardManager : PopupUI
         isLoadingFriend = false;
 
         friendList = CoreUser.instance.GetFriendList(boardID);
-        globalList = null;
+        if (!isLoadingGlobal)
+            globalList = null;
         myScore = CoreData.GetBestScore(boardID);
         if (this.gameObject != null && this.gameObject.activeSelf)
         {

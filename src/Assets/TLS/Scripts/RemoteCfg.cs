@@ -4,7 +4,9 @@ using UnityEngine;
 using Firebase.RemoteConfig;
 using System.Threading.Tasks;
 using Firebase;
+using Firebase.Extensions;
 using System;
+using System.Text.RegularExpressions;
 using Facebook.MiniJSON;
 
 public class RemoteCfg : MonoBehaviour
@@ -332,7 +334,7 @@ public class RemoteCfg : MonoBehaviour
 		Debug.Log("Fetching data...");
 		Task fetchTask = FirebaseRemoteConfig.FetchAsync(
 	TimeSpan.Zero);
-		return fetchTask.ContinueWith(FetchComplete);
+		return fetchTask.ContinueWithOnMainThread(FetchComplete);
 	}
 
 	void FetchComplete(Task fetchTask)
@@ -494,7 +496,7 @@ public class RemoteCfg : MonoBehaviour
 	bool IsSkipUpdate(string key)
 	{
 		return !Configuration.isAdmin() && !Configuration.instance.isTutorial
-			&& RemoteCfg.GetString (Key.NewUserParams) != null && RemoteCfg.GetString (Key.NewUserParams).Contains (key);
+			&& RemoteCfg.GetString (Key.NewUserParams) != null && Regex.IsMatch (RemoteCfg.GetString (Key.NewUserParams), "\\b" + Regex.Escape (key) + "\\b");
 	}
 
 	//Used to get outside

@@ -1,4 +1,5 @@
 using Firebase.Auth;
+using Firebase.Extensions;
 using Firebase.InstanceId;
 using System;
 using System.Collections.Generic;
@@ -34,7 +35,7 @@ public class DevInfo : PopupUI
             {
                 case "Firebase":
 
-                    FirebaseInstanceId.DefaultInstance.GetTokenAsync().ContinueWith(
+                    FirebaseInstanceId.DefaultInstance.GetTokenAsync().ContinueWithOnMainThread(
                     (System.Threading.Tasks.Task<string> task) =>
                     {
                         if (!task.IsCanceled && !task.IsFaulted && task.IsCompleted)
