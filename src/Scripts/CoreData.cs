@@ -146,7 +146,7 @@ public class CoreData : MonoBehaviour {
         if (GetSelectedBall() != id)
         {
             AnalyticHelper.ChangeBall(id + 1);
-            AnalyticHelper.Item_Usage(Buy_Type.SONG, id.ToString());
+            AnalyticHelper.Item_Usage(Buy_Type.BALL, id.ToString());
             PlayerPrefs.SetInt("selected_ball", id);
         }
 	}

@@ -71,7 +71,11 @@ public class IronSource
 {
 	public static IronSource Agent { get; } = new IronSource();
 	bool initialized, interstitialReady;
-	static IronSource() { EngineHost.OnReset += () => { Agent.initialized = Agent.interstitialReady = false; IronSourceEvents.Clear(); }; }
+	float noVideoUntil;
+	static IronSource() { EngineHost.OnReset += () => { Agent.initialized = Agent.interstitialReady = false; Agent.noVideoUntil = 0; IronSourceEvents.Clear(); }; }
+
+	// Tests: the network has no rewarded video to serve for that many seconds (none loaded yet), as a device often sees.
+	public static void NoVideoFor(float seconds) { Agent.noVideoUntil = Time.time + seconds; }
 
 	static IronSourceError NotInitialized => new IronSourceError("Init failed - the SDK was not initialized");
 
@@ -80,7 +84,7 @@ public class IronSource
 	public void setSegment(IronSourceSegment segment) { }
 	public void onApplicationPause(bool isPaused) { }
 
-	public bool isRewardedVideoAvailable() => initialized;
+	public bool isRewardedVideoAvailable() => initialized && Time.time >= noVideoUntil;
 	public void showRewardedVideo()
 	{
 		if (!initialized) { EngineHost.Post(() => IronSourceEvents.RewardedVideoShowFailed(NotInitialized)); return; }

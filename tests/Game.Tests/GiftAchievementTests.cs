@@ -85,6 +85,7 @@ public class GiftAchievementTests : FreshEngine
 	[InlineData(0, -1, 1)]
 	[InlineData(1, -1, 2)]
 	[InlineData(1, -2, 0)]
+	[InlineData(2, -1, 0)]
 	[InlineData(0, 2, -1)]
 	public void DailyGiftActiveDay(int? claimed, int days, int expected)
 	{

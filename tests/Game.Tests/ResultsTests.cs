@@ -90,6 +90,23 @@ public class ResultsTests : FreshEngine
 		Assert.Equal(total, PlayerPrefs.GetInt("bestscoreTotal"));
 	}
 
+	// Shared, then replayed: the next results show the new play's score.
+	[Fact]
+	public void TheResultsAfterASharedOneAndAReplayShowTheNewScore()
+	{
+		OpenGame();
+		Results(40);
+		EngineHost.Run(1.5f);
+		Assert.Equal("40", TextAt("Canvas/GameCompleted/Score"));
+		Host("click Canvas/GameCompleted/Share");
+		EngineHost.Run(0.5f);
+		Host("click Canvas/GameCompleted/Replay");
+		EngineHost.Run(1);
+		Results(10);
+		EngineHost.Run(1.5f);
+		Assert.Equal("10", TextAt("Canvas/GameCompleted/Score"));
+	}
+
 	// Next song: the first locked song the diamonds buy or video song, else the other song with the fewest stars.
 	[Theory]
 	[InlineData(15, null, "Ocean Drive", "Video")]

@@ -82,6 +82,29 @@ public class ShopAdsTests : FreshEngine
 		Assert.Equal(start + 20, afterClose);
 	}
 
+	// No video loaded yet when a video ball is tapped: after the wait, the video shown gives that ball, not the reward of
+	// the video before it.
+	[Fact]
+	public void AVideoShownAfterWaitingGivesItsOwnReward()
+	{
+		Boot();
+		int start = Diamonds();
+		Host("click Canvas/TopBar/Shop");
+		EngineHost.Run(0.5f);
+		Host("click " + ShopWindow + "Package0");
+		EngineHost.Run(0.5f);
+		Assert.Equal(start + 20, Diamonds());
+		Host("click " + ShopWindow + "Close");
+		Host("click Canvas/Bottom/Balls");
+		IronSource.NoVideoFor(2);
+		Host("click Canvas/BallList/Balls/Ball7");
+		Assert.True(Find("SceneFader/Canvas/Overlay").activeInHierarchy);
+		EngineHost.Run(3.5f);
+		Assert.True(CoreData.IsOpenBall(6));
+		Assert.Equal(6, CoreData.GetSelectedBall());
+		Assert.Equal(start + 20, Diamonds());
+	}
+
 	// Delay 30 s between interstitials, 60 s after a rewarded video, or 3 games.
 	[Fact]
 	public void InterstitialWaitsForTheDelayOrTheGameCount()

@@ -68,6 +68,8 @@ public class AdsManager : MonoBehaviour {
 		else {
 			adn.cacheAdVideo();
 			if(wait == true) {
+				rewardType = type;
+				source = src;
 				SceneFader.instance.ShowOverlay(true, true);
 				StartCoroutine(WatingRewardedVideo());
 			}

@@ -276,6 +276,7 @@ public class SongList : MonoBehaviour
 		newItem.SetActive (true);
 		newItem.transform.SetParent(openedItem.transform.parent, false);
 		newItem.transform.localPosition = pos;
+		items [songID] = newItem;
 
 		//Select this level
 		Util.GoToGamePlay (songID);

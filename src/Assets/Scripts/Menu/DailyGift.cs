@@ -81,7 +81,7 @@ public class DailyGift : PopupUI
                 int nextDay = Configuration.GetDailyGiftNumber() + 1;
                 if (nextDay > maxDays - 1)
                 {
-                    nextDay = maxDays - 1;
+                    nextDay = maxDays; // past the last day: the cycle restarts below
                 }
                 if (nextDay < 0)
                 {

@@ -114,6 +114,8 @@ public class BallList : MonoBehaviour
         else
         {
             Util.ShowNeedMore(RemoteCfg.GetInt(RemoteCfg.Key.Price_Ball) - CoreData.instance.GetDiamonds());
+            selectedid = CoreData.GetSelectedBall();
+            balls[selectedid].transform.Find("Select").gameObject.SetActive(true);
         }
     }
 

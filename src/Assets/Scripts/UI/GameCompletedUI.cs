@@ -83,6 +83,7 @@ public class GameCompletedUI : MonoBehaviour
 
             songName.text = nowSong.name;
             int diamond = CoreData.instance.GetDiamonds();
+            nextSong = null;
             foreach (var item in RemoteFilesData.instance.songList)
             {
                 SONGTYPE type = CoreData.GetSongType(item.Value.path, item.Value.type);
@@ -313,6 +314,7 @@ public class GameCompletedUI : MonoBehaviour
     public void Replay()
     {
         retry++;
+        effect = true;
         SoundManager.instance.PlayGameButton();
         GameController.c.GamePrepare();
         gameObject.SetActive(false);

@@ -111,7 +111,7 @@ public class FreeVideoItem : MonoBehaviour {
         switch (type)
         {
             case FREEVIDEO_TYPE.DIAMOND:
-                TopBar.instance.UpdateDiamond(20, Income_Type.VIDEO);
+                TopBar.instance.UpdateDiamond(RemoteCfg.GetInt(RemoteCfg.Key.Diamond_Video_1st), Income_Type.VIDEO);
                 break;
             case FREEVIDEO_TYPE.BALL:
                 transform.Find("Play").gameObject.SetActive(true);

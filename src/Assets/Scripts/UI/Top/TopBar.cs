@@ -103,6 +103,8 @@ public class TopBar : MonoBehaviour {
 		yield return new WaitForSeconds(0.4f);
 
 		diamondPlusText.transform.gameObject.SetActive(false);
+		amount += updateSign * updateAmount; // the change still counting joins this one
+		updateAmount = 0;
 		if (amount < 0)
 		{
 			updateSign = -1;
