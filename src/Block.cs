@@ -281,7 +281,7 @@ public class Block : MonoBehaviour
         if (flyTime > 0)
         {
             flyTime -= Time.deltaTime;
-            vec = Vector3.Lerp(flyEndPosition, flyStartPosition, flyTime);
+            vec = Vector3.Lerp(flyEndPosition, flyStartPosition, flyTime / 0.5f);
         }
         else if (flyTime < 0)
         {

@@ -37,7 +37,7 @@ public class SceneFader : MonoBehaviour {
 
     void Start() {
         SceneManager.sceneLoaded += this.OnSceneLoaded;
-        tSpeed = Time.deltaTime * 3;
+        tSpeed = 3;
     }
 
     public void ShowOverlay(bool fade = false, bool showText = true) {
@@ -86,7 +86,7 @@ public class SceneFader : MonoBehaviour {
             float t = 1.0f;
 
             while (t > 0.0f) {
-                t -= tSpeed;        //If you want to disable game time then use unscaledDeltaTime
+                t -= tSpeed * Time.deltaTime;        //If you want to disable game time then use unscaledDeltaTime
                 float a = curve.Evaluate(t);
                 tColor.a = a;
                 img.color = tColor;
@@ -110,7 +110,7 @@ public class SceneFader : MonoBehaviour {
         bool newData = false;
         if (song != null && !RemoteFilesData.instance.IsLocalSong(song)) {
             if (!RemoteFilesData.instance.songList.ContainsKey(song)) {
-                DownloadFailed(scene);
+                DownloadFailed(scene, song);
                 yield break;
             }
             newData = RemoteFilesData.instance.IsNewData(song);
@@ -119,7 +119,7 @@ public class SceneFader : MonoBehaviour {
         if (!newData) {
             img.canvasRenderer.SetAlpha(1);
             while (t < 1) {
-                t += tSpeed;        //If you want to disable game time then use unscaledDeltaTime
+                t += tSpeed * Time.deltaTime;        //If you want to disable game time then use unscaledDeltaTime
                 tColor.a = curve.Evaluate(t);
                 img.color = tColor;
                 yield return null;
@@ -137,8 +137,10 @@ public class SceneFader : MonoBehaviour {
                 img.canvasRenderer.SetAlpha(.7f);
             }
         } else {
-            async = SceneManager.LoadSceneAsync(scene);
-            async.allowSceneActivation = false;
+            if (song == null) {
+                async = SceneManager.LoadSceneAsync(scene);
+                async.allowSceneActivation = false;
+            }
             text.transform.gameObject.SetActive(true);
         }
         if (song != null) {
@@ -150,7 +152,7 @@ public class SceneFader : MonoBehaviour {
 				while (RemoteFilesData.instance.currentFileStatus != FILE_DATA_STATUS.READY) {
 					if (RemoteFilesData.instance.GetError() != null) {
 						if (RemoteFilesData.instance.currentFileStatus != FILE_DATA_STATUS.NEED_UPDATE) {
-							DownloadFailed(scene);
+							DownloadFailed(scene, song);
 							yield break;
 						} else {
 							RemoteFilesData.instance.currentFileStatus = FILE_DATA_STATUS.READY;
@@ -164,7 +166,7 @@ public class SceneFader : MonoBehaviour {
                 startLoadTime = Time.time;
                 while (RemoteFilesData.instance.currentFileStatus != FILE_DATA_STATUS.READY && !RemoteFilesData.instance.IsLocalSong(song)) {
                     if (Time.time - startLoadTime > loadSongTime) {
-                        DownloadFailed(scene);
+                        DownloadFailed(scene, song);
                         yield break;
                     }
                     yield return null;
@@ -178,7 +180,7 @@ public class SceneFader : MonoBehaviour {
                 if (Time.time - startLoadTime > loadSongTime) {
                     if (!RemoteFilesData.instance.IsLocalSong(song))
                         RemoteFilesData.DeleteLocalFile(song);
-                    DownloadFailed(scene);
+                    DownloadFailed(scene, song);
                     yield break;
                 }
                 yield return null;
@@ -186,20 +188,18 @@ public class SceneFader : MonoBehaviour {
             SuperpoweredSDK.instance.UpdateMusicLength();
             CoreData.SetCurrentSong(song);
             RemoteFilesData.instance.LoadCurrentNoteData();
-            if (newData) {
-                async = SceneManager.LoadSceneAsync(scene);
-            }
+            async = SceneManager.LoadSceneAsync(scene);
         }
 
         async.allowSceneActivation = true;
     }
 
-    void DownloadFailed(string scene) {
+    void DownloadFailed(string scene, string song) {
         canvas.SetActive(false);
-        if (!RemoteFilesData.instance.IsLocalSong(CoreData.instance.GetCurrentSong().path))
+        if (!RemoteFilesData.instance.IsLocalSong(song))
             Util.ShowMessage(LocalizationManager.instance.GetLocalizedValue("DOWNLOAD_FAILED"));
         else
-            Util.ShowMessage(LocalizationManager.instance.GetLocalizedValue("CANT_LOAD_SONG") + ": " + CoreData.instance.GetCurrentSong().path);
+            Util.ShowMessage(LocalizationManager.instance.GetLocalizedValue("CANT_LOAD_SONG") + ": " + song);
         isAnimated = false;
     }
 

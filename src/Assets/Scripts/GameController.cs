@@ -253,7 +253,6 @@ public class GameController : MonoBehaviour
         isSwitchingLevel = false;
         game = true;
         lvlUpState = LEVEL_UP_STATE.NORMAL;
-        StartTimeCount();
         Ball.b.ph.Reset();
         this.callEvent(delegate(GameSubscriber s) { s.gameStart(); });
         if (streakPs != null)

@@ -127,7 +127,7 @@ public class SoundManager : MonoBehaviour
 
   public void PlayDiamond()
   {
-    PlaySingleSound(coins);
+    PlaySingleSound(diamond);
   }
 
   void OnApplicationPause(bool pauseStatus)

@@ -1071,11 +1071,11 @@ public class Spawner : MonoBehaviour, GameSubscriber
         if (timer > 0f)
         {
             float t = 0;
-            float delta = Time.deltaTime / timer;
+            float delta = 1f / timer;
 
             while (t < 1f)
             {
-                t += delta;
+                t += delta * Time.deltaTime;
                 float scale = Mathf.Lerp(0.035f, scaleTo, t);
                 bl.combo.transform.SetScale(scale);
 
@@ -1102,11 +1102,11 @@ public class Spawner : MonoBehaviour, GameSubscriber
         if (timer > 0f)
         {
             float t = 0;
-            float delta = Time.deltaTime / timer;
+            float delta = 1f / timer;
 
             while (t < 1f)
             {
-                t += delta;
+                t += delta * Time.deltaTime;
                 bl.perfect.transform.localScale = Util.SetPositionX_Ratio(bl.perfect.transform.localScale, Mathf.Lerp(1f, scalePerfectTo, t));
 
                 yield return null;
@@ -1121,7 +1121,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
         //INITIALIZE STAGES
         if(RemoteCfg.GetBool(RemoteCfg.Key.MovingAll_Enable) && !isIntroStage())
         {
-            for(int i = 0; i < GAME_CONFIG.config.Count; i++)
+            for(int i = GAME_CONFIG.config.Count - 1; i >= 0; i--)
             {
                 if(GAME_CONFIG.config[i].type == GAME_STAGE.Aiming || GAME_CONFIG.config[i].type == GAME_STAGE.Switching)
                 {

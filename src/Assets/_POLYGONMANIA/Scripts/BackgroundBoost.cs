@@ -133,10 +133,10 @@ public class BackgroundBoost : MonoBehaviour {
         if (timer > 0)
         {
             float t = 0f;
-            float delta = Time.deltaTime / timer;
+            float delta = 1f / timer;
             while (t < 1f)
             {
-                t += delta;
+                t += delta * Time.deltaTime;
                 transform.SetLocalPosition(Vector3.Lerp(startPos, endPos, t));
                 yield return null;
             }
@@ -156,10 +156,10 @@ public class BackgroundBoost : MonoBehaviour {
         if (timer > 0)
         {
             float t = 0f;
-            float delta = Time.deltaTime / timer;
+            float delta = 1f / timer;
             while (t < 1f)
             {
-                t += delta;
+                t += delta * Time.deltaTime;
                 _color.a = Mathf.Lerp(0, maxAlpha, t);
                 image.color = _color;
                 yield return null;
@@ -179,10 +179,10 @@ public class BackgroundBoost : MonoBehaviour {
         if (timer > 0)
         {
             float t = 0f;
-            float delta = Time.deltaTime / timer;
+            float delta = 1f / timer;
             while (t < 1f)
             {
-                t += delta;
+                t += delta * Time.deltaTime;
                 _color.a = Mathf.Lerp(maxAlpha, 0f, t);
                 image.color = _color;
                 yield return null;

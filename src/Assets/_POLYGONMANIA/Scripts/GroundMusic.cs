@@ -54,7 +54,7 @@ public class GroundMusic : MonoBehaviour {
                 time = 0f;
                 songID = item.path;
             }
-            StartCoroutine(LoadMp3Data());
+            coroutine = StartCoroutine(LoadMp3Data());
         }
     }
 
@@ -67,6 +67,7 @@ public class GroundMusic : MonoBehaviour {
     public void StopMusic(bool replayGround = false) {
         if (coroutine != null)
             StopCoroutine(coroutine);
+        isLoading = false;
 
         if (SuperpoweredSDK.instance.IsPlaying()) {
             time = SuperpoweredSDK.instance.GetPosition();
@@ -126,6 +127,7 @@ public class GroundMusic : MonoBehaviour {
                 SongItem.loadingImg.SetActive(false);
             }
         }
+        www.Dispose();
     }
 
     IEnumerator SmoothPlayAudioSource(float timer = 1f) {
@@ -143,9 +145,9 @@ public class GroundMusic : MonoBehaviour {
             destination = 0f;
         }
         float t = 0f;
-        float delta = Time.deltaTime / timer;
+        float delta = 1f / timer;
         while (t < 1f) {
-            t += delta;
+            t += delta * Time.deltaTime;
             audioSource.volume = Mathf.Lerp(orignial, destination, t);
             yield return null;
         }
@@ -168,9 +170,9 @@ public class GroundMusic : MonoBehaviour {
             float orignial = audioSource.volume;
             float destination = 0f;
             float t = 0f;
-            float delta = Time.deltaTime / timer;
+            float delta = 1f / timer;
             while (t < 1f) {
-                t += delta;
+                t += delta * Time.deltaTime;
                 audioSource.volume = Mathf.Lerp(orignial, destination, t);
                 yield return null;
             }

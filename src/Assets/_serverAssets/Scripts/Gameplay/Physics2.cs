@@ -297,11 +297,11 @@ public class Physics2 : MonoBehaviour
         if (timer > 0)
         {
             float t = 0;
-            float delta = Time.deltaTime / timer;
+            float delta = 1f / timer;
 
             while (t < 1)
             {
-                t += delta;
+                t += delta * Time.deltaTime;
                 trans.position = originalPos + UnityEngine.Random.insideUnitSphere * shakeAmount;
                 yield return null;
             }
@@ -384,11 +384,11 @@ public class Physics2 : MonoBehaviour
         if (timer > 0)
         {
             float t = 0;
-            float delta = Time.deltaTime / timer;
+            float delta = 1f / timer;
 
             while (t < 1)
             {
-                t += delta;
+                t += delta * Time.deltaTime;
                 Vector3 cPos = Follow.f.mainCamera.transform.localPosition;
                 cPos.y = Mathf.Lerp(6, -3, t);
                 Follow.f.mainCamera.transform.SetLocalPosition(cPos);
@@ -409,11 +409,11 @@ public class Physics2 : MonoBehaviour
         if (timer > 0)
         {
             float t = 0;
-            float delta = Time.deltaTime / timer;
+            float delta = 1f / timer;
 
             while (t < 1)
             {
-                t += delta;
+                t += delta * Time.deltaTime;
                 color.a = Mathf.Lerp(0, 0.5f, t);
                 Follow.f.glowEffect_0.color = color;
                 Follow.f.glowEffect_1.color = color;
@@ -444,11 +444,11 @@ public class Physics2 : MonoBehaviour
         if (timer > 0)
         {
             float t = 0;
-            float delta = Time.deltaTime / timer;
+            float delta = 1f / timer;
 
             while (t < 1)
             {
-                t += delta;
+                t += delta * Time.deltaTime;
                 float scale = Mathf.Lerp(1, 25F, t);
                 Follow.f.explosionEffect.transform.SetScale(scale);
                 color.a = Mathf.Lerp(maxAlpha, 0.5f, t);
@@ -472,11 +472,11 @@ public class Physics2 : MonoBehaviour
         if (timer > 0)
         {
             float t = 0;
-            float delta = Time.deltaTime / timer;
+            float delta = 1f / timer;
 
             while (t < 1)
             {
-                t += delta;
+                t += delta * Time.deltaTime;
                 color.a = Mathf.Lerp(0.5f, 0, t);
                 Follow.f.glowEffect_0.color = color;
                 Follow.f.glowEffect_1.color = color;
@@ -682,7 +682,7 @@ public class Physics2 : MonoBehaviour
         int idx = Spawner.s.spawnCount / RemoteCfg.GetInt(RemoteCfg.Key.BoosterInterval);
         float mod = Spawner.s.spawnCount % RemoteCfg.GetInt(RemoteCfg.Key.BoosterInterval);
 
-        if (idx > 0 && idx < percentIncrease.Length - 1)
+        if (idx > 0 && idx < percentIncrease.Length)
         {
             return Mathf.Lerp(percentIncrease[idx - 1], percentIncrease[idx], mod / RemoteCfg.GetInt(RemoteCfg.Key.BoosterInterval));
         }
