@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -133,6 +134,19 @@ public class GameplayTests : FreshEngine
 		for (int i = 0; i < array.Count; i++)
 			end += GAME_CONFIG.config[array[i]].length[0] * (intro && i == 1 ? 2 : 1) + 3;
 		Assert.Equal(end, Spawner.s.endGameTrigger);
+	}
+
+	// With moving-all on, a level past the intro drops Aiming and Switching from the stages, also when they are next to each other.
+	[Fact]
+	public void ALevelPastTheIntroLeavesOutAimingAndSwitchingNextToEachOther()
+	{
+		string phases = string.Join(",", new[] { "Normal", "Timing", "Aiming", "Switching" }.Select(type => "{\"type\":\"" + type
+			+ "\",\"length\":\"4,5,6,7\",\"blockSize\":\"1,1,1,1\",\"distanceVertical\":\"8,8,8,8\",\"distanceHorizontal\":\"9,12,15,18\",\"probabilityMoving\":\"0,20,50,70\"}"));
+		SetRemoteConfig(new Dictionary<string, object> { { "Phases", "{\"data\":[" + phases + "]}" } });
+		OpenGame();
+		PlayerPrefs.SetInt("GameLevel", 10);
+		Do(() => GameController.c.GamePrepare());
+		Assert.Equal(new[] { GAME_STAGE.Normal, GAME_STAGE.Timing }, GAME_CONFIG.config.Select(c => c.type));
 	}
 
 	[Theory]

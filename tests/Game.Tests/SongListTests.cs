@@ -69,6 +69,39 @@ public class SongListTests : FreshEngine
 		Assert.False(File.Exists(Path.Combine(dataPath, "Morning_Run.mp3")));
 	}
 
+	// A cached song file that doesn't play fails after the wait and is dropped; Play again fetches it anew and opens Theme1.
+	[Fact]
+	public void AfterACachedSongFailsToLoadPlayAgainFetchesItAndOpensTheGame()
+	{
+		File.WriteAllBytes(Path.Combine(dataPath, "Morning_Run.mp3"), new byte[1000]);
+		CoreData.SetSongVersion("Morning_Run.mp3", 1);
+		Boot();
+		Host("click Canvas/Home/Play");
+		EngineHost.Run(7);
+		Assert.Equal("Home", EngineHost.ActiveSceneName);
+		Assert.Equal(LocalizationManager.instance.GetLocalizedValue("DOWNLOAD_FAILED"), TextAt("Canvas/MessagePopup(Clone)/Window/Message"));
+		Host("click Canvas/MessagePopup(Clone)/Window/Close");
+		Host("click Canvas/Home/Play");
+		EngineHost.Run(5);
+		Assert.Equal("Theme1", EngineHost.ActiveSceneName);
+	}
+
+	// Play tapped while Home's song is still loading: the game opens with the music stopped until the tap to start.
+	[Fact]
+	public void PlayTappedWhileHomesSongLoadsOpensTheGameSilent()
+	{
+		File.Copy(Path.Combine(Application.dataPath, "Songs", "Morning_Run.mp3"), Path.Combine(dataPath, "Morning_Run.mp3"));
+		CoreData.SetSongVersion("Morning_Run.mp3", 1);
+		Boot(seconds: 0);
+		while (EngineHost.ActiveSceneName != "Home") EngineHost.Frame();
+		EngineHost.Frame();
+		Assert.False(SuperpoweredSDK.instance.IsReady());
+		Host("click Canvas/Home/Play");
+		EngineHost.Run(5);
+		Assert.Equal("Theme1", EngineHost.ActiveSceneName);
+		Assert.False(SuperpoweredSDK.instance.IsPlaying() && SuperpoweredSDK.instance.GetVolume() > 0);
+	}
+
 	[Fact]
 	public void SetOpenSongKeepsOpenInPrefsAndCountsTheUnlockOnce()
 	{
