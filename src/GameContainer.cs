@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 public struct TContainer<T>
@@ -40,9 +41,9 @@ public struct GAME_CONFIG_RAW {
             {
                 type = _dataItem.type.ToString(),
                 length = string.Join(",",_dataItem.length.Select(p => p.ToString()).ToArray()),
-                blockSize = string.Join(",", _dataItem.blockSize.Select(p => p.ToString()).ToArray()),
-                distanceVertical = string.Join(",", _dataItem.distanceVertical.Select(p => p.ToString()).ToArray()),
-                distanceHorizontal = string.Join(",", _dataItem.distanceHorizontal.Select(p => p.ToString()).ToArray()),
+                blockSize = string.Join(",", _dataItem.blockSize.Select(p => p.ToString(CultureInfo.InvariantCulture)).ToArray()),
+                distanceVertical = string.Join(",", _dataItem.distanceVertical.Select(p => p.ToString(CultureInfo.InvariantCulture)).ToArray()),
+                distanceHorizontal = string.Join(",", _dataItem.distanceHorizontal.Select(p => p.ToString(CultureInfo.InvariantCulture)).ToArray()),
                 probabilityMoving = string.Join(",", _dataItem.probabilityMoving.Select(p => p.ToString()).ToArray())
             };
 
@@ -65,9 +66,9 @@ public struct GAME_CONFIG_RAW {
                 (
                     (GAME_STAGE)System.Enum.Parse(typeof(GAME_STAGE), _dataItem.type),
                     System.Array.ConvertAll(_dataItem.length.Split(','), p => int.Parse(p)),
-                    System.Array.ConvertAll(_dataItem.blockSize.Split(','), p => float.Parse(p)),
-                    System.Array.ConvertAll(_dataItem.distanceVertical.Split(','), p => float.Parse(p)),
-                    System.Array.ConvertAll(_dataItem.distanceHorizontal.Split(','), p => float.Parse(p)),
+                    System.Array.ConvertAll(_dataItem.blockSize.Split(','), p => float.Parse(p, CultureInfo.InvariantCulture)),
+                    System.Array.ConvertAll(_dataItem.distanceVertical.Split(','), p => float.Parse(p, CultureInfo.InvariantCulture)),
+                    System.Array.ConvertAll(_dataItem.distanceHorizontal.Split(','), p => float.Parse(p, CultureInfo.InvariantCulture)),
                     System.Array.ConvertAll(_dataItem.probabilityMoving.Split(','), p => int.Parse(p))
                 );
                 _retList.Add(_config);
@@ -76,6 +77,7 @@ public struct GAME_CONFIG_RAW {
         catch(System.Exception e)
         {
             Debug.Log(e.ToString());
+            _retList.Clear();
         }
 
         return _retList;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Xunit;
 
 public class CSVReaderTests
@@ -35,9 +36,29 @@ public class CSVReaderTests
 	public void UnparsableNumbersGetDefaults()
 	{
 		Item d = CSVReader.GetConfig(Csv)["d.mp3"];
-		Assert.Equal(0, d.diamonds);
-		Assert.Equal(0f, d.bmp);
+		Assert.Equal(50, d.diamonds);
+		Assert.Equal(100f, d.bmp);
 		Assert.Equal(0f, d.startTime);
+		Item e = CSVReader.GetConfig("Name,Type,Path,Diamonds,BMP,StartTime\nSong E,LOCK,e.mp3,,,0.5")["e.mp3"];
+		Assert.Equal(50, e.diamonds);
+		Assert.Equal(100f, e.bmp);
+	}
+
+	[Fact]
+	public void DecimalsReadTheSameInACommaDecimalCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Item a = CSVReader.GetConfig("Name,Type,Path,Diamonds,BMP,StartTime\nSong A,OPEN,a.mp3,30,120.5,0.25")["a.mp3"];
+			Assert.Equal(120.5f, a.bmp);
+			Assert.Equal(0.25f, a.startTime);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

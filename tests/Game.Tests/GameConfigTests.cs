@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -33,6 +34,24 @@ public class GameConfigTests : FreshEngine
 		Assert.Equal(new[] { 0.5f, 1f, 1f, 1f }, first.blockSize);
 		Assert.Equal(new[] { 9f, 10f, 11f, 12f }, first.distanceHorizontal);
 		Assert.Equal(new[] { 0, 10, 20, 30 }, first.probabilityMoving);
+	}
+
+	[Fact]
+	public void DecimalsReadTheSameInACommaDecimalCulture()
+	{
+		SetPhases("{\"data\":[{\"type\":\"Aiming\",\"length\":\"4,5,6,7\",\"blockSize\":\"0.8,0.7,0.6,0.5\",\"distanceVertical\":\"8,8,8,8\",\"distanceHorizontal\":\"10.5,12,14,16\",\"probabilityMoving\":\"0,20,50,70\"}]}");
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			GAME_CONFIG.CreateConfig();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Equal(new[] { 0.8f, 0.7f, 0.6f, 0.5f }, GAME_CONFIG.config[0].blockSize);
+		Assert.Equal(new[] { 10.5f, 12f, 14f, 16f }, GAME_CONFIG.config[0].distanceHorizontal);
 	}
 
 	[Theory]

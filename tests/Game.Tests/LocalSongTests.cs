@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using NAudio.Midi;
@@ -114,6 +115,37 @@ public class LocalSongTests : FreshEngine
 		float bpm = float.Parse(File.ReadAllLines(Path.Combine(dataPath, "songlocal.csv"))[1].Split(',')[2]);
 		Assert.InRange(bpm, 95, 105);
 		Assert.Equal(60f / bpm, Spawner.s.jumpTime, 3);
+	}
+
+	// On a phone set to a comma-decimal language the tempo and first beat found on import are kept and read back the same.
+	[Fact]
+	public void ImportedTempoSurvivesANewRunInACommaDecimalCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			string sd = Storage(1)[0];
+			string mp3 = Path.Combine(sd, "My-Road_Song.mp3");
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "click100.mp3"), mp3, true);
+			Boot();
+			Host("click " + List + "Button1");
+			Host("wait 1");
+			Host("click " + Items + "ItemFile(Clone)");
+			Host("click " + Selector + "Window/Confirm/Buttons/Yes");
+			Host("wait 5");
+			Item imported = RemoteFilesData.instance.localSongList[mp3];
+			Assert.InRange(imported.bmp, 95, 105);
+			Restart();
+			Boot();
+			Item read = RemoteFilesData.instance.localSongList[mp3];
+			Assert.Equal(imported.bmp, read.bmp);
+			Assert.Equal(imported.startTime, read.startTime);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	// The import for Price_Upload_Song (100) diamonds, offered past the free and the video imports (two local songs):

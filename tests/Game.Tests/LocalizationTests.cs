@@ -43,6 +43,14 @@ public class LocalizationTests : FreshEngine
 	}
 
 	[Fact]
+	public void TextEndingWithANewLineLoads()
+	{
+		LocalizationManager manager = Manager();
+		Assert.True(manager.GetDictionary(Csv + "\n", "Vietnamese"));
+		Assert.Equal("Mot\nHai", manager.GetLocalizedValue("TWO_LINES"));
+	}
+
+	[Fact]
 	public void UnknownKeyComesBackWithSpaces()
 	{
 		LocalizationManager manager = Manager();

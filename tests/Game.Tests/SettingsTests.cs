@@ -54,7 +54,7 @@ public class SettingsTests : FreshEngine
 	[InlineData(TEXT_CASE.NONE, "Rate us")]
 	[InlineData(TEXT_CASE.UPPER_CASE, "RATE US")]
 	[InlineData(TEXT_CASE.lower_case, "rate us")]
-	[InlineData(TEXT_CASE.Sentence_case, "Rate Us")]
+	[InlineData(TEXT_CASE.Sentence_case, "Rate us")]
 	public void LocalizedTextShowsTheValueInItsCase(TEXT_CASE textCase, string shown)
 	{
 		new GameObject("Localization").AddComponent<LocalizationManager>();

@@ -106,9 +106,9 @@ public class SuperpoweredSDK : MonoBehaviour {
 		if (!string.IsNullOrEmpty(bpmStr)){
 			try{
 				string[] ss = bpmStr.Split('|');
-				bpm = float.Parse(ss[0]);
+				bpm = float.Parse(ss[0], System.Globalization.CultureInfo.InvariantCulture);
 				float beatTime = 60f/bpm;
-				skip = float.Parse(ss[1])/1000f + 0.835f*beatTime;
+				skip = float.Parse(ss[1], System.Globalization.CultureInfo.InvariantCulture)/1000f + 0.835f*beatTime;
 				if (skip > beatTime)
 					skip %= beatTime;
 			}catch{

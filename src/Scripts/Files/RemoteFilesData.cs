@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Evvezo.Data;
 using UnityEngine;
@@ -202,9 +203,10 @@ public class RemoteFilesData : MonoBehaviour
     {
       if (LocalizationManager.instance.GetDictionary(wwwTemp.text))
       {
-        SaveFile(wwwTemp.text, fileName);
-
-        Configuration.SetLanguageVersion(RemoteCfg.GetString(RemoteCfg.Key.LanguageVersion));
+        if (SaveFile(wwwTemp.text, fileName))
+        {
+          Configuration.SetLanguageVersion(RemoteCfg.GetString(RemoteCfg.Key.LanguageVersion));
+        }
       }
     }
   }
@@ -244,7 +246,7 @@ public class RemoteFilesData : MonoBehaviour
     return "" + (level);
   }
 
-  public void SaveFile(string data, string fileName)
+  public bool SaveFile(string data, string fileName)
   {
     try
     {
@@ -259,12 +261,16 @@ public class RemoteFilesData : MonoBehaviour
         t.Delete();
         writer = t.CreateText();
       }
-      writer.Write(data);
-      writer.Close();
+      using (writer)
+      {
+        writer.Write(data);
+      }
+      return true;
     }
     catch (Exception e)
     {
       Util.ShowMessage("" + e.Message);
+      return false;
     }
   }
 
@@ -273,9 +279,10 @@ public class RemoteFilesData : MonoBehaviour
     try
     {
       FileInfo t = new FileInfo(RemoteFilesData.LocalPath(fileName));
-      BinaryWriter writer = new BinaryWriter(t.Create());
-      writer.Write(data);
-      writer.Close();
+      using (BinaryWriter writer = new BinaryWriter(t.Create()))
+      {
+        writer.Write(data);
+      }
 
       if (songList.ContainsKey(fileName))
       {
@@ -297,9 +304,10 @@ public class RemoteFilesData : MonoBehaviour
     string path = RemoteFilesData.LocalPath(fileName);
     if (File.Exists(path))
     {
-      StreamReader t = File.OpenText(path);
-      s = t.ReadToEnd();
-      t.Close();
+      using (StreamReader t = File.OpenText(path))
+      {
+        s = t.ReadToEnd();
+      }
     }
     return s;
   }
@@ -402,8 +410,8 @@ public class RemoteFilesData : MonoBehaviour
 
       songStr += Util.Base64Encode(item.path) + ",";
       songStr += Util.Base64Encode(item.name) + ",";
-      songStr += item.bmp + ",";
-      songStr += item.startTime + ",";
+      songStr += item.bmp.ToString(CultureInfo.InvariantCulture) + ",";
+      songStr += item.startTime.ToString(CultureInfo.InvariantCulture) + ",";
       songStr += item.diamonds + ",";
       songStr += item.type + ",";
       songStr += item.version;

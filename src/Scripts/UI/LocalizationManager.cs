@@ -100,6 +100,7 @@ public class LocalizationManager : MonoBehaviour
 
       int dataColumnKeyIndex = 0;
       int dataColumnValueIndex = 0;
+      List<int> columns = new List<int>();
 
       for (int i = 0; i < grid.GetUpperBound(0); i++)
       {
@@ -112,6 +113,7 @@ public class LocalizationManager : MonoBehaviour
           }
 
           supportedList.Add(iStr);
+          columns.Add(i);
         }
       }
 
@@ -126,12 +128,14 @@ public class LocalizationManager : MonoBehaviour
       {
         for (int j = 0; j < grid.GetUpperBound(1); j++)
         {
-          if (grid[dataColumnKeyIndex, j] != string.Empty)
+          if (!string.IsNullOrEmpty(grid[dataColumnKeyIndex, j]))
           {
-            localizedText.Add(grid[dataColumnKeyIndex, j], grid[dataColumnValueIndex, j].Replace("\\n", "\n"));
+            localizedText.Add(grid[dataColumnKeyIndex, j], grid[columns[dataColumnValueIndex], j].Replace("\\n", "\n"));
           }
         }
       }
+
+      isReady = true;
 
       if (OnLanguageChange != null)
       {

@@ -32,7 +32,7 @@ public class LocalizedText : MonoBehaviour
         text.text = text.text.ToLower();
         break;
       case TEXT_CASE.Sentence_case:
-        text.text = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(text.text.ToLower());
+        text.text = text.text.Length > 0 ? char.ToUpper(text.text[0]) + text.text.Substring(1).ToLower() : text.text;
         break;
       case TEXT_CASE.Capitalized_Case:
         text.text = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(text.text.ToLower());

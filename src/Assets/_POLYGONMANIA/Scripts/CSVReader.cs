@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using System.Text.RegularExpressions;
 using System.Linq;
@@ -61,16 +62,18 @@ public class CSVReader : MonoBehaviour {
                             song.name = gridStr;
                         }
                         else if (x == bmpColumn) {
-                            song.bmp = 100;
-                            float.TryParse(gridStr, out song.bmp);
+                            if (!float.TryParse(gridStr, NumberStyles.Float, CultureInfo.InvariantCulture, out song.bmp)) {
+                                song.bmp = 100;
+                            }
                         }
                         else if(x == startTime) {
                             song.startTime = 0;
-                            float.TryParse(gridStr, out song.startTime);
+                            float.TryParse(gridStr, NumberStyles.Float, CultureInfo.InvariantCulture, out song.startTime);
                         }
                         else if (x == diamondsColumn) {
-                            song.diamonds = 50;
-                            int.TryParse(gridStr, out song.diamonds);                            
+                            if (!int.TryParse(gridStr, out song.diamonds)) {
+                                song.diamonds = 50;
+                            }
                         }
                         else if (x == typeColumn) {
                             song.type = gridStr;

@@ -15,7 +15,7 @@ public class FileSelector : PopupUI
     List<GameObject> buttonList;
     public static FileSelector instance;
     public string currentFolder;
-    string[] mainFolder;
+    string[] mainFolder = new string[0];
     float positionY;
     public RectTransform container;
     public Item song;
@@ -242,7 +242,7 @@ public class FileSelector : PopupUI
                 {
                     using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
                     {
-                        path = currentActivity.Call<AndroidJavaObject>("getExternalFilesDirs", null).Call<string>("getAbsolutePath");
+                        path = currentActivity.Call<AndroidJavaObject>("getExternalFilesDir", null).Call<string>("getAbsolutePath");
                     }
                 }
             }
