@@ -104,14 +104,7 @@ public class LocalSongTests : FreshEngine
 	[Fact]
 	public void ImportedClickTrackKeepsItsTempo()
 	{
-		string sd = Storage(1)[0];
-		File.Copy(Path.Combine(AppContext.BaseDirectory, "click100.mp3"), Path.Combine(sd, "My-Road_Song.mp3"), true);
-		Boot();
-		Host("click " + List + "Button1");
-		Host("wait 1");
-		Host("click " + Items + "ItemFile(Clone)");
-		Host("click " + Selector + "Window/Confirm/Buttons/Yes");
-		Host("wait 5");
+		ImportClickTrack();
 		float bpm = float.Parse(File.ReadAllLines(Path.Combine(dataPath, "songlocal.csv"))[1].Split(',')[2]);
 		Assert.InRange(bpm, 95, 105);
 		Assert.Equal(60f / bpm, Spawner.s.jumpTime, 3);
@@ -125,15 +118,7 @@ public class LocalSongTests : FreshEngine
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		try
 		{
-			string sd = Storage(1)[0];
-			string mp3 = Path.Combine(sd, "My-Road_Song.mp3");
-			File.Copy(Path.Combine(AppContext.BaseDirectory, "click100.mp3"), mp3, true);
-			Boot();
-			Host("click " + List + "Button1");
-			Host("wait 1");
-			Host("click " + Items + "ItemFile(Clone)");
-			Host("click " + Selector + "Window/Confirm/Buttons/Yes");
-			Host("wait 5");
+			string mp3 = ImportClickTrack();
 			Item imported = RemoteFilesData.instance.localSongList[mp3];
 			Assert.InRange(imported.bmp, 95, 105);
 			Restart();
@@ -146,6 +131,20 @@ public class LocalSongTests : FreshEngine
 		{
 			CultureInfo.CurrentCulture = culture;
 		}
+	}
+
+	// Imports click100.mp3 as My-Road_Song.mp3 through the list's free import; returns its path.
+	string ImportClickTrack()
+	{
+		string mp3 = Path.Combine(Storage(1)[0], "My-Road_Song.mp3");
+		File.Copy(Path.Combine(AppContext.BaseDirectory, "click100.mp3"), mp3, true);
+		Boot();
+		Host("click " + List + "Button1");
+		Host("wait 1");
+		Host("click " + Items + "ItemFile(Clone)");
+		Host("click " + Selector + "Window/Confirm/Buttons/Yes");
+		Host("wait 5");
+		return mp3;
 	}
 
 	// The import for Price_Upload_Song (100) diamonds, offered past the free and the video imports (two local songs):
