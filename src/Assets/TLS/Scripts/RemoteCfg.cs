@@ -422,16 +422,16 @@ public class RemoteCfg : MonoBehaviour
 	}
 	public void MergeAllKeys()
 	{
-		IEnumerable<string> keyz = FirebaseRemoteConfig.Keys;
+		IEnumerable<string> remoteKeys = FirebaseRemoteConfig.Keys;
 		//New user params have to come first, they decide which keys are skipped
-		foreach (string key in keyz)
+		foreach (string key in remoteKeys)
 		{
 			if (key == Key.NewUserParams.ToString())
 			{
 				RemoteDict[Key.NewUserParams] = FirebaseRemoteConfig.GetValue(key).StringValue;
 			}
 		}
-		foreach (string key in keyz)
+		foreach (string key in remoteKeys)
 		{
 			if (IsSkipUpdate (key))
 				continue;
