@@ -537,10 +537,10 @@ public class RemoteCfg : MonoBehaviour
 		try
 		{
 			string[] strArr = GetString (key).Split (separator);
-			float[] intArr = new float[strArr.Length];
+			float[] floatArr = new float[strArr.Length];
 			for (int i = 0; i < strArr.Length; i++)
-				intArr [i] = float.Parse (strArr [i]);
-			return intArr;
+				floatArr [i] = float.Parse (strArr [i]);
+			return floatArr;
 		}
 		catch(Exception ex)
 		{
