@@ -60,10 +60,10 @@ public class UserProperties
     {
         UserProperties prop = new UserProperties();
 
-        string dialStr = PlayerPrefs.GetString ("User_Properties", null);
-        if (string.IsNullOrEmpty(dialStr) == false) {
+        string savedJson = PlayerPrefs.GetString ("User_Properties", null);
+        if (string.IsNullOrEmpty(savedJson) == false) {
             try {
-                prop = JsonUtility.FromJson<UserProperties> (dialStr);
+                prop = JsonUtility.FromJson<UserProperties> (savedJson);
             } catch {
             }
         }
