@@ -317,9 +317,9 @@ public class UserEntry
 	}
 
 	void DataUpdate_Int(KeyValuePair<string, object> pair) {
-		int tmpCount = 0;
-		if (int.TryParse(pair.Value.ToString(), out tmpCount)) {
-			PlayerPrefs.SetInt(pair.Key, tmpCount);
+		int intValue = 0;
+		if (int.TryParse(pair.Value.ToString(), out intValue)) {
+			PlayerPrefs.SetInt(pair.Key, intValue);
 		}
 	}
 
