@@ -101,14 +101,14 @@ public class BoardManager : PopupUI
 
         if (gameObject.activeSelf)
         {
-            long r = myRank;
+            long rank = myRank;
             if (CoreUser.instance.user != null)
             {
                 for (int i = 0; i < entries.Count; i++)
                 {
                     if (entries[i].auId == CoreUser.instance.user.auId)
                     {
-                        r = entries[i].ranks[boardID];
+                        rank = entries[i].ranks[boardID];
                         onTop = false;
                     }
                 }
@@ -121,7 +121,7 @@ public class BoardManager : PopupUI
             if (onTop)
             {
                 boardItemMe.gameObject.SetActive(true);
-                boardItemMe.SetupMe(CoreUser.instance.user, r, myScore);
+                boardItemMe.SetupMe(CoreUser.instance.user, rank, myScore);
             }
             else
             {
