@@ -149,7 +149,7 @@ public class BoardManager : PopupUI
         {
             GameObject obj = Instantiate(boardItem.gameObject);
             boardItems.Add(obj.GetComponent<BoardItem>());
-            obj.transform.transform.SetParent(boardItem.transform.parent, false);
+            obj.transform.SetParent(boardItem.transform.parent, false);
         }
 
         boardItems[currentEntry].gameObject.SetActive(true);
