@@ -330,14 +330,12 @@ public class CoreUser : MonoBehaviour {
         user.SaveProfiles();
 	}
     private Dictionary<string, object> NewItem(string id) {
-        Dictionary<string, object> dictionary;
-        dictionary = new Dictionary<string, object> {
+        return new Dictionary<string, object> {
             {
                 "id", 
             	id}
      
                 };
-        return dictionary;
     }
 
 
