@@ -345,8 +345,7 @@ public class CoreUser : MonoBehaviour {
         if (string.IsNullOrEmpty(result.Error))
         {
             friendList = new List<UserEntry>();
-            IDictionary<string, object> s = result.ResultDictionary;
-            List<object> friends = (List<object>)s["data"];
+            List<object> friends = (List<object>)result.ResultDictionary["data"];
             if (friends.Count == 0){
                 CompletedLoadFriend();
             } else {
