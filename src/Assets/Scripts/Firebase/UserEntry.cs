@@ -246,7 +246,7 @@ public class UserEntry
 				{
 					PlayerPrefs.SetInt("opened_song_total", 0);
 
-					if (level > 0 && level > 0)
+					if (level > 0)
 					{
 						PlayerPrefs.SetInt("GameLevel", level);
 					}
