@@ -330,14 +330,12 @@ public class CoreUser : MonoBehaviour {
         user.SaveProfiles();
 	}
     private Dictionary<string, object> NewItem(string id) {
-        Dictionary<string, object> dictionary;
-        dictionary = new Dictionary<string, object> {
+        return new Dictionary<string, object> {
             {
                 "id", 
             	id}
      
                 };
-        return dictionary;
     }
 
 
@@ -347,8 +345,7 @@ public class CoreUser : MonoBehaviour {
         if (string.IsNullOrEmpty(result.Error))
         {
             friendList = new List<UserEntry>();
-            IDictionary<string, object> s = result.ResultDictionary;
-            List<object> friends = (List<object>)s["data"];
+            List<object> friends = (List<object>)result.ResultDictionary["data"];
             if (friends.Count == 0){
                 CompletedLoadFriend();
             } else {

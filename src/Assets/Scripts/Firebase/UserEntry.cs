@@ -246,7 +246,7 @@ public class UserEntry
 				{
 					PlayerPrefs.SetInt("opened_song_total", 0);
 
-					if (level > 0 && level > 0)
+					if (level > 0)
 					{
 						PlayerPrefs.SetInt("GameLevel", level);
 					}
@@ -317,9 +317,9 @@ public class UserEntry
 	}
 
 	void DataUpdate_Int(KeyValuePair<string, object> pair) {
-		int tmpCount = 0;
-		if (int.TryParse(pair.Value.ToString(), out tmpCount)) {
-			PlayerPrefs.SetInt(pair.Key, tmpCount);
+		int intValue = 0;
+		if (int.TryParse(pair.Value.ToString(), out intValue)) {
+			PlayerPrefs.SetInt(pair.Key, intValue);
 		}
 	}
 
