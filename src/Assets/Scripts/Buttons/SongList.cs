@@ -88,7 +88,7 @@ public class SongList : MonoBehaviour
 
 		foreach (Item item in list.Values) {
 			SONGTYPE type = CoreData.GetSongType (item.path, item.type);
-			GameObject newItem = Instantiate (localItem) as GameObject; 
+			GameObject newItem = Instantiate (localItem); 
 			newItem.GetComponent<SongItem>().SetSong(type, item);
 			newItem.transform.SetParent(facebookButton.transform.parent, false);
 			UpdatePosition (newItem, facebookButton.transform.localPosition + Vector3.down * positionY, true, playPath == item.path);
@@ -114,16 +114,16 @@ public class SongList : MonoBehaviour
 			if (newItem == null) {
 				switch (type) {
 				case SONGTYPE.VIDEO:
-					newItem = Instantiate (videoItem) as GameObject;
+					newItem = Instantiate (videoItem);
 					break;
 				case SONGTYPE.OPEN:
-					newItem = Instantiate (openedItem) as GameObject;
+					newItem = Instantiate (openedItem);
 					break;
 				case SONGTYPE.INVITE:
-					newItem = Instantiate (inviteItem) as GameObject;
+					newItem = Instantiate (inviteItem);
 					break;
 				default:
-					newItem = Instantiate (lockedItem) as GameObject;
+					newItem = Instantiate (lockedItem);
 					break;
 				}
 
@@ -271,7 +271,7 @@ public class SongList : MonoBehaviour
 
 
 		Vector3 pos = source.localPosition;
-		GameObject newItem = Instantiate (openedItem) as GameObject; 
+		GameObject newItem = Instantiate (openedItem); 
 		newItem.GetComponent<SongItem>().SetSong(SONGTYPE.OPEN, RemoteFilesData.instance.songList[songID]);
 		newItem.SetActive (true);
 		newItem.transform.SetParent(openedItem.transform.parent, false);

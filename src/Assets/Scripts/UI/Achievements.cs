@@ -14,8 +14,7 @@ public class Achievements : MonoBehaviour
         instance = this;
         for (int i = 0; i < CoreData.instance.achievementList.Count; i++)
         {
-            var temp = Instantiate(item) as GameObject;
-            items.Add(temp);
+            items.Add(Instantiate(item));
         }
         Util.UpdateBannerContent(transform);
     }

@@ -14,7 +14,7 @@ public class UIController : MonoBehaviour, GameSubscriber
     void Awake()
     {
         ui = this;
-        continueui = (GameObject)Instantiate(Util.GetContinueUI(), transform);
+        continueui = Instantiate(Util.GetContinueUI(), transform);
     }
     // Use this for initialization
     void Start()
