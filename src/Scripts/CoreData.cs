@@ -164,8 +164,7 @@ public class CoreData : MonoBehaviour {
 
 	public static int GetSelectedTheme(string songID)
 	{
-        int theme = RemoteCfg.GetInt(RemoteCfg.Key.Force_Theme) > 0 ? RemoteCfg.GetInt(RemoteCfg.Key.Force_Theme) : (RemoteFilesData.instance.songList[songID].theme);
-		return theme;
+		return RemoteCfg.GetInt(RemoteCfg.Key.Force_Theme) > 0 ? RemoteCfg.GetInt(RemoteCfg.Key.Force_Theme) : RemoteFilesData.instance.songList[songID].theme;
 	}
 
     public static void SetOpenSong(string id,bool achievement=true)

@@ -134,8 +134,7 @@ public class HomeManager : MonoBehaviour
         }
         if (onTransition) return;
         TopBar.instance.ToggleDiamond(true);
-        Item itemC = CoreData.instance.GetCurrentSong();
-        songName.text = itemC.name;
+        songName.text = CoreData.instance.GetCurrentSong().name;
         if (Tips.instance != null)
         {
             Destroy(Tips.instance.gameObject);
@@ -194,8 +193,7 @@ public class HomeManager : MonoBehaviour
         SoundManager.instance.PlayGameButton();
         if (Tips.instance == null)
         {
-            var temp = Util.ShowPopUp("Tips");
-            temp.GetComponent<Tips>().SetStyle(style);
+            Util.ShowPopUp("Tips").GetComponent<Tips>().SetStyle(style);
             if (style == 1)
             {
                 AnalyticHelper.button_click(FIRE_EVENT.Button_Tips);
