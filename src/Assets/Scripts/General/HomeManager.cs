@@ -54,12 +54,12 @@ public class HomeManager : MonoBehaviour
     private IEnumerator DiskPlay()
     {
         var currentSong = CoreData.instance.GetCurrentSong();
-        while (!SuperpoweredSDK.instance.IsPlaying() && (SuperpoweredSDK.instance.GetPosition()) < currentSong.startTime)
+        while (!SuperpoweredSDK.instance.IsPlaying() && SuperpoweredSDK.instance.GetPosition() < currentSong.startTime)
         {
             yield return null;
         }
-        var beatTime = 60f / (currentSong).bmp;
-        yield return new WaitForSeconds((SuperpoweredSDK.instance.GetPosition() - (currentSong).startTime) % beatTime);
+        var beatTime = 60f / currentSong.bmp;
+        yield return new WaitForSeconds((SuperpoweredSDK.instance.GetPosition() - currentSong.startTime) % beatTime);
         yield return new WaitForSeconds(beatTime - RemoteCfg.GetFloat(RemoteCfg.Key.FixLatency) - 0.25f);
         while (true)
         {
