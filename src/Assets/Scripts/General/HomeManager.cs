@@ -225,10 +225,10 @@ public class HomeManager : MonoBehaviour
         }
         if (BoardManager.instance == null)
         {
-            var temp = Util.ShowPopUp("LeaderBoard");
-            if (temp != null)
+            var popup = Util.ShowPopUp("LeaderBoard");
+            if (popup != null)
             {
-                temp.GetComponent<BoardManager>().SetupBoard("Total", value);
+                popup.GetComponent<BoardManager>().SetupBoard("Total", value);
             }
         }
     }

@@ -57,8 +57,8 @@ public class ContinueUI : MonoBehaviour
         int bestscore = CoreData.GetBestScore(CoreData.instance.GetCurrentSong().path);
         if (bestscore > GameController.c.GetScore())
         {
-            int temp = bestscore - GameController.c.GetScore();
-            continueText.text = LocalizationManager.instance.GetLocalizedValue("NEED_MORE_SCORE").Replace("{0}", "<size=42><color='#FFBC00'> " + temp + " </color></size>");
+            int missingScore = bestscore - GameController.c.GetScore();
+            continueText.text = LocalizationManager.instance.GetLocalizedValue("NEED_MORE_SCORE").Replace("{0}", "<size=42><color='#FFBC00'> " + missingScore + " </color></size>");
         }
         else
         {

@@ -183,9 +183,9 @@ public class TopBar : MonoBehaviour {
 		}
 		if(BoardManager.instance == null){
 			AnalyticHelper.button_click (FIRE_EVENT.Button_LeaderBoardHome);
-			GameObject tmp = Util.ShowPopUp("LeaderBoard");
-			if (tmp != null) {
-				tmp.GetComponent<BoardManager>().SetupBoard("Total", totalScore);
+			GameObject popup = Util.ShowPopUp("LeaderBoard");
+			if (popup != null) {
+				popup.GetComponent<BoardManager>().SetupBoard("Total", totalScore);
 			}
 		}
 	}
