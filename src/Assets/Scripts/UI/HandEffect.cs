@@ -7,7 +7,7 @@ public class HandEffect : MonoBehaviour
     public ParticleSystem right;
     ParticleSystem.EmissionModule leftEmi;
     ParticleSystem.EmissionModule rightEmi;
-    float x;
+    float lastX;
 
     private void Start()
     {
@@ -18,7 +18,7 @@ public class HandEffect : MonoBehaviour
     {
         if (left.isPlaying)
         { 
-            if (transform.position.x - x > 0)
+            if (transform.position.x - lastX > 0)
             {
                 leftEmi.rateOverTime = 0;
                 rightEmi.rateOverTime = 1.8f;
@@ -28,7 +28,7 @@ public class HandEffect : MonoBehaviour
                 leftEmi.rateOverTime = 1.8f;
                 rightEmi.rateOverTime = 0;
             }
-            x = transform.position.x;
+            lastX = transform.position.x;
         }
     }
 }
