@@ -20,7 +20,7 @@ public class ThemeList : MonoBehaviour
     float startDragAnchored;
     float startDragTime;
     float realDistance;
-    float previewAnchored = -1f;
+    float previousAnchored = -1f;
     private bool allowScroll = true;
     void Awake()
     {
@@ -62,7 +62,7 @@ public class ThemeList : MonoBehaviour
                 LerpToBttn(minButtonNum * -bttnDistance);
             }
 
-            if (previewAnchored != panel.anchoredPosition.x || previewAnchored == -1f)
+            if (previousAnchored != panel.anchoredPosition.x || previousAnchored == -1f)
             {
                 SetAttributes(minButtonNum, distance[minButtonNum]);
                 if (minButtonNum > 0)
@@ -73,7 +73,7 @@ public class ThemeList : MonoBehaviour
                 {
                     SetAttributes(minButtonNum + 1, distance[minButtonNum + 1]);
                 }
-                previewAnchored = panel.anchoredPosition.x;
+                previousAnchored = panel.anchoredPosition.x;
             }
         }
     }
