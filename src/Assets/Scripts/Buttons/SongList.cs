@@ -84,7 +84,7 @@ public class SongList : MonoBehaviour
 
 		facebookButton.SetActive (false);
 
-		ShowUploadButton2 ();
+		ShowUploadButtons ();
 
 		foreach (Item item in list.Values) {
 			SONGTYPE type = CoreData.GetSongType (item.path, item.type);
@@ -160,7 +160,7 @@ public class SongList : MonoBehaviour
 		}
 	}
 
-	void ShowUploadButton2(){
+	void ShowUploadButtons(){
 		if (facebookButton.activeSelf) {
 			positionY += itemHeight;
 		}
