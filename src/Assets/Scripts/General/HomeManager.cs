@@ -54,12 +54,12 @@ public class HomeManager : MonoBehaviour
     private IEnumerator DiskPlay()
     {
         var currentSong = CoreData.instance.GetCurrentSong();
-        while (!SuperpoweredSDK.instance.IsPlaying() && (SuperpoweredSDK.instance.GetPosition()) < currentSong.startTime)
+        while (!SuperpoweredSDK.instance.IsPlaying() && SuperpoweredSDK.instance.GetPosition() < currentSong.startTime)
         {
             yield return null;
         }
-        var beatTime = 60f / (currentSong).bmp;
-        yield return new WaitForSeconds((SuperpoweredSDK.instance.GetPosition() - (currentSong).startTime) % beatTime);
+        var beatTime = 60f / currentSong.bmp;
+        yield return new WaitForSeconds((SuperpoweredSDK.instance.GetPosition() - currentSong.startTime) % beatTime);
         yield return new WaitForSeconds(beatTime - RemoteCfg.GetFloat(RemoteCfg.Key.FixLatency) - 0.25f);
         while (true)
         {
@@ -134,8 +134,7 @@ public class HomeManager : MonoBehaviour
         }
         if (onTransition) return;
         TopBar.instance.ToggleDiamond(true);
-        Item itemC = CoreData.instance.GetCurrentSong();
-        songName.text = itemC.name;
+        songName.text = CoreData.instance.GetCurrentSong().name;
         if (Tips.instance != null)
         {
             Destroy(Tips.instance.gameObject);
@@ -194,8 +193,7 @@ public class HomeManager : MonoBehaviour
         SoundManager.instance.PlayGameButton();
         if (Tips.instance == null)
         {
-            var temp = Util.ShowPopUp("Tips");
-            temp.GetComponent<Tips>().SetStyle(style);
+            Util.ShowPopUp("Tips").GetComponent<Tips>().SetStyle(style);
             if (style == 1)
             {
                 AnalyticHelper.button_click(FIRE_EVENT.Button_Tips);
@@ -227,10 +225,10 @@ public class HomeManager : MonoBehaviour
         }
         if (BoardManager.instance == null)
         {
-            var temp = Util.ShowPopUp("LeaderBoard");
-            if (temp != null)
+            var popup = Util.ShowPopUp("LeaderBoard");
+            if (popup != null)
             {
-                temp.GetComponent<BoardManager>().SetupBoard("Total", value);
+                popup.GetComponent<BoardManager>().SetupBoard("Total", value);
             }
         }
     }
