@@ -403,16 +403,16 @@ public class Spawner : MonoBehaviour, GameSubscriber
 
     private float[] GetMapPositions()
     {
-        float s1 = 2f;
-        float s5 = GetMaxDistance();
+        float minDistance = 2f;
+        float maxDistance = GetMaxDistance();
 
         return new float[] {
-        s1,
-        s1 + 0.2f * (s5 - s1),
-        s1 + 0.4f * (s5 - s1),
-        s1 + 0.6f * (s5 - s1),
-        s1 + 0.8f * (s5 - s1),
-        s5, s5, s5, s5, s5, s5, s5, s5
+        minDistance,
+        minDistance + 0.2f * (maxDistance - minDistance),
+        minDistance + 0.4f * (maxDistance - minDistance),
+        minDistance + 0.6f * (maxDistance - minDistance),
+        minDistance + 0.8f * (maxDistance - minDistance),
+        maxDistance, maxDistance, maxDistance, maxDistance, maxDistance, maxDistance, maxDistance, maxDistance
         };
     }
 
