@@ -267,7 +267,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
                     break;
                 case GAME_STAGE.Switching:
                     {
-                        movingType = 4;
+                        movingType = (int)MOVING_TYPE.Switching;
                     }
                     break;
             }
