@@ -132,7 +132,7 @@ public class Block : MonoBehaviour
     /// </summary>
     public void SetColor(ColorSet s)
     {
-        if (Spawner.s.themeId != 3)
+        if (Spawner.s.themeId != (int)THEME_STAGE.Soundball)
         {
             if (!updatedMaterials)
             {

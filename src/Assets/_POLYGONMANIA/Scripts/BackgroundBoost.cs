@@ -37,7 +37,7 @@ public class BackgroundBoost : MonoBehaviour {
         color.a = 5f / 255;
         colors.Add(color);
 
-        if (Spawner.s.themeId != 3) {
+        if (Spawner.s.themeId != (int)THEME_STAGE.Soundball) {
             maxAlpha = 1f;
         }
     }
@@ -46,7 +46,7 @@ public class BackgroundBoost : MonoBehaviour {
     {
         isFinishAnimation = false;
         bool arrow = false;
-        if (Spawner.s.themeId != 3) {
+        if (Spawner.s.themeId != (int)THEME_STAGE.Soundball) {
             arrow = RandomByPercent(60);
         }
         else {
@@ -73,7 +73,7 @@ public class BackgroundBoost : MonoBehaviour {
         float scale = Random.Range(200f, 400f) / 1000f;
         startPos.x = Random.Range(-screenWidth / 2, screenWidth / 2);
 
-        if (Spawner.s.themeId != 3)
+        if (Spawner.s.themeId != (int)THEME_STAGE.Soundball)
         {
             image.rectTransform.sizeDelta = new Vector2(120f, 2000f);
             startPos.y = Random.Range(-screenHeight / 2, 0) - ((height / 2) * scale);
