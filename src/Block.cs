@@ -229,7 +229,7 @@ public class Block : MonoBehaviour
                     forward = !Spawner.s.lastMovingObject.forward;
                 }
             }
-            movingTime = RemoteCfg.GetFloat(RemoteCfg.Key.Block_MovingTime) / Ball.b.ph.timeScale / ((float)Spawner.s.bmp / RemoteCfg.GetInt(RemoteCfg.Key.UpSpeed_MinBpm));
+            movingTime = RemoteCfg.GetFloat(RemoteCfg.Key.Block_MovingTime) / Ball.b.ph.timeScale / (Spawner.s.bmp / RemoteCfg.GetInt(RemoteCfg.Key.UpSpeed_MinBpm));
             center = Spawner.s.axisX;
             distance = Spawner.s.GetMaxDistance();
         }

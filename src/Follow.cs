@@ -36,7 +36,7 @@ public class Follow : MonoBehaviour {
 			deltaY = Ball.b.transform.position.y - transform.position.y;
 			deltaZ = Ball.b.transform.position.z - transform.position.z;
 
-			position.z += ((float)Spawner.s.bmp / 2500f) * deltaZ;
+			position.z += (Spawner.s.bmp / 2500f) * deltaZ;
 
             if (GameController.c.isBoost)
             {
@@ -46,7 +46,7 @@ public class Follow : MonoBehaviour {
 			float boundary = Ball.b.ph.cameraFollowPosition.y + RemoteCfg.GetFloat(RemoteCfg.Key.Block_Span)/2;
             if (boundary - transform.position.y > 0)
             {
-                position.y += ((float)Spawner.s.bmp / 2500f) * deltaY;
+                position.y += (Spawner.s.bmp / 2500f) * deltaY;
             }
             else if (transform.position.y - boundary > 2)
             {

@@ -181,7 +181,7 @@ public class SuperpoweredSDK : MonoBehaviour {
 			position = audioSource.time;
 		}else
 		{
-			position = (float)musicPlay.CallStatic<float> ("onSuperpoweredGetPosition") / 1000f;
+			position = musicPlay.CallStatic<float> ("onSuperpoweredGetPosition") / 1000f;
 		}
 		return position;
 	}
