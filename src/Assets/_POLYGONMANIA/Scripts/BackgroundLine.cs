@@ -34,8 +34,8 @@ public class BackgroundLine : MonoBehaviour {
     }
 
     public void RunAnimation() {
-        bool leftOrRight = RandomByPercent(80);
-        if (leftOrRight)
+        bool middle = RandomByPercent(80);
+        if (middle)
         {
             linePos.x = Random.Range(-screenWidth / 4, screenWidth / 4);
         }
