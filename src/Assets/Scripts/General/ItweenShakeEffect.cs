@@ -72,11 +72,11 @@ public class ItweenShakeEffect : MonoBehaviour
             shakeTrans.localRotation = originRotation;
         }
         System.DateTime lastModified = System.DateTime.Parse(Configuration.GetGiftTime("hourlygift_time"));
-        double t2 = (System.DateTime.Now - lastModified).TotalSeconds;
-        double c = 30 * 60 - t2;
-        if (c > 0)
+        double elapsed = (System.DateTime.Now - lastModified).TotalSeconds;
+        double remaining = 30 * 60 - elapsed;
+        if (remaining > 0)
         {
-            text.text = string.Format(TIMEFORMAT, (int)(c / 60), (int)(c % 60));
+            text.text = string.Format(TIMEFORMAT, (int)(remaining / 60), (int)(remaining % 60));
             if (!RemoteCfg.GetBool(RemoteCfg.Key.Enable_NewArt))
             {
                 giftImg.sprite = inactive;
@@ -124,7 +124,7 @@ public class ItweenShakeEffect : MonoBehaviour
     public static bool isShake()
     {
         System.DateTime lastModified = System.DateTime.Parse(Configuration.GetGiftTime("hourlygift_time"));
-        double t2 = (System.DateTime.Now - lastModified).TotalSeconds;
-        return (t2 > 30 * 60);
+        double elapsed = (System.DateTime.Now - lastModified).TotalSeconds;
+        return (elapsed > 30 * 60);
     }
 }
