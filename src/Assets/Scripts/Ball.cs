@@ -76,19 +76,19 @@ public class Ball : MonoBehaviour
 
 		if(GameController.c.game){
 			if(!GameController.c.isBoost && ph.customVelocity < 0 && col.CompareTag("Block")){
-				Block g = Spawner.s.GetBlockByName(col.transform.parent.gameObject.name);
-				if(g.boostFlag) {
+				Block block = Spawner.s.GetBlockByName(col.transform.parent.gameObject.name);
+				if(block.boostFlag) {
 					StartBoostEffect();
 					ph.SetBoost();
 				} else {
 					bool isPerfectHit = ( Mathf.Abs(transform.position.x - col.transform.position.x) <= RemoteCfg.GetFloat(RemoteCfg.Key.PerfectMode_Size));
 
-					if(ph.Jump( g.hyperJumpFlag?JUMP_TYPE.HYPER:JUMP_TYPE.NORMAL)){
-						transform.position = new Vector3(transform.position.x,g.transform.position.y + ballPFix, g.transform.position.z);
+					if(ph.Jump( block.hyperJumpFlag?JUMP_TYPE.HYPER:JUMP_TYPE.NORMAL)){
+						transform.position = new Vector3(transform.position.x,block.transform.position.y + ballPFix, block.transform.position.z);
 
 						if (RemoteCfg.GetBool(RemoteCfg.Key.PerfectMode_Enable))
 						{
-							if (!g.hitFlag)
+							if (!block.hitFlag)
 							{
 								if (isPerfectHit)
 								{
@@ -114,13 +114,13 @@ public class Ball : MonoBehaviour
 						}
 						else
 							GameController.c.ResetBonusScore();
-						if(!g.hitFlag){
-							g.hitFlag = true;
+						if(!block.hitFlag){
+							block.hitFlag = true;
 							SetScoreEffect(isTouchCombo,GameController.c.IncreaseScore());
 							TopBar.instance.UpdateScore(GameController.c.GetScore());
 							hitCount++;
 						}
-                        Spawner.s.Hit(g, RemoteCfg.GetBool(RemoteCfg.Key.PerfectMode_Enable) ? isPerfectHit : isTouchCombo, perfectCount);
+                        Spawner.s.Hit(block, RemoteCfg.GetBool(RemoteCfg.Key.PerfectMode_Enable) ? isPerfectHit : isTouchCombo, perfectCount);
                         if (col.transform.localScale.x > 10)
                         {
                             SoundManager.instance.PlayCheckPoint();
@@ -137,9 +137,9 @@ public class Ball : MonoBehaviour
 		} else {
 			if(ph.customVelocity < 0 && col.CompareTag("Block")){
 				ph.Jump(JUMP_TYPE.NORMAL);
-				Block g = Spawner.s.GetBlockByName(col.transform.parent.gameObject.name);
-				bool isPerfectHit = (Mathf.Abs(transform.position.x - col.transform.position.x) <= RemoteCfg.GetFloat(RemoteCfg.Key.PerfectMode_Size) && g.sq.transform.localScale.x < 2.0f);
-				Spawner.s.Hit(g, RemoteCfg.GetBool(RemoteCfg.Key.PerfectMode_Enable) ? isPerfectHit : false, 0);
+				Block block = Spawner.s.GetBlockByName(col.transform.parent.gameObject.name);
+				bool isPerfectHit = (Mathf.Abs(transform.position.x - col.transform.position.x) <= RemoteCfg.GetFloat(RemoteCfg.Key.PerfectMode_Size) && block.sq.transform.localScale.x < 2.0f);
+				Spawner.s.Hit(block, RemoteCfg.GetBool(RemoteCfg.Key.PerfectMode_Enable) ? isPerfectHit : false, 0);
 			}
 		}
 	}
