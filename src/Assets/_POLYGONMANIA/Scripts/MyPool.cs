@@ -28,12 +28,12 @@ public class MyPool : MonoBehaviour {
 
     public static void Spawn(Vector3 pos, Transform parent)
     {        
-        SpriteRenderer go = queue.Dequeue();
-        go.gameObject.SetActive(true);
-        go.transform.position = pos;
-        go.transform.Rotate(Vector3.up * Random.Range(0, 360));
-        go.transform.SetParent(parent, true);
-        queue.Enqueue(go);
+        SpriteRenderer notePiece = queue.Dequeue();
+        notePiece.gameObject.SetActive(true);
+        notePiece.transform.position = pos;
+        notePiece.transform.Rotate(Vector3.up * Random.Range(0, 360));
+        notePiece.transform.SetParent(parent, true);
+        queue.Enqueue(notePiece);
     }   
 
     public static void Reset() {
