@@ -59,8 +59,8 @@ public struct GAME_CONFIG_RAW {
 
         try
         {
-            var _filteredList = TContainer<GAME_CONFIG_RAW>.JsonDecode(data);
-            foreach (var _dataItem in _filteredList)
+            var _rawList = TContainer<GAME_CONFIG_RAW>.JsonDecode(data);
+            foreach (var _dataItem in _rawList)
             {
                 GAME_CONFIG _config = new GAME_CONFIG
                 (
