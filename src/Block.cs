@@ -132,7 +132,7 @@ public class Block : MonoBehaviour
     /// </summary>
     public void SetColor(ColorSet s)
     {
-        if (Spawner.s.themeId != 3)
+        if (Spawner.s.themeId != (int)THEME_STAGE.Soundball)
         {
             if (!updatedMaterials)
             {
@@ -229,7 +229,7 @@ public class Block : MonoBehaviour
                     forward = !Spawner.s.lastMovingObject.forward;
                 }
             }
-            movingTime = RemoteCfg.GetFloat(RemoteCfg.Key.Block_MovingTime) / Ball.b.ph.timeScale / ((float)Spawner.s.bmp / RemoteCfg.GetInt(RemoteCfg.Key.UpSpeed_MinBpm));
+            movingTime = RemoteCfg.GetFloat(RemoteCfg.Key.Block_MovingTime) / Ball.b.ph.timeScale / (Spawner.s.bmp / RemoteCfg.GetInt(RemoteCfg.Key.UpSpeed_MinBpm));
             center = Spawner.s.axisX;
             distance = Spawner.s.GetMaxDistance();
         }
