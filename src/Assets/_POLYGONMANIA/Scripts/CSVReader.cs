@@ -19,7 +19,7 @@ public class CSVReader : MonoBehaviour {
             int pathColumn = -1;
             int nameColumn = -1;
             int bmpColumn = -1;
-            int startTime = -1;
+            int startTimeColumn = -1;
             int diamondsColumn = -1;
             int typeColumn = -1;
 
@@ -37,7 +37,7 @@ public class CSVReader : MonoBehaviour {
                             bmpColumn = i;
                         }
                         else if(columnStr == "StartTime") {
-                            startTime = i;
+                            startTimeColumn = i;
                         }
                         else if(columnStr == "Diamonds") {
                             diamondsColumn = i;
@@ -66,7 +66,7 @@ public class CSVReader : MonoBehaviour {
                                 song.bmp = 100;
                             }
                         }
-                        else if(x == startTime) {
+                        else if(x == startTimeColumn) {
                             song.startTime = 0;
                             float.TryParse(gridStr, NumberStyles.Float, CultureInfo.InvariantCulture, out song.startTime);
                         }
