@@ -96,9 +96,9 @@ public class FileSelector : PopupUI
                     {
                         if (RemoteFilesData.instance.localSongList.ContainsKey(files[i].FullName))
                             continue;
-                        string[] str = files[i].Name.Split('.');
-                        string key = str[str.Length - 1];
-                        if (key == "mp3" || key == "MP3")
+                        string[] nameParts = files[i].Name.Split('.');
+                        string extension = nameParts[nameParts.Length - 1];
+                        if (extension == "mp3" || extension == "MP3")
                             AddButton(files[i].Name, files[i].FullName, FileSelectorItem.ITEM_TYPE.FILE);
                     }
                     container.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, positionY + 300);
