@@ -17,8 +17,7 @@ public struct ItemContainer
         foreach(Item item in songList.Values) {
             listSongs.Add(item);
         }
-        ItemContainer _dataList = new ItemContainer(listSongs);
-		return JsonUtility.ToJson(_dataList);
+		return JsonUtility.ToJson(new ItemContainer(listSongs));
     }
 
     public static Dictionary<string, Item> JsonDecode(string json) {
