@@ -505,8 +505,7 @@ public class RemoteFilesData : MonoBehaviour
 
   public static string LocalPath(string fileName)
   {
-    string url = Application.persistentDataPath + "/" + fileName;
-    return url;
+    return Application.persistentDataPath + "/" + fileName;
   }
 
   public static string StreamingURL()
