@@ -250,16 +250,16 @@ public class RemoteFilesData : MonoBehaviour
   {
     try
     {
-      FileInfo t = new FileInfo(RemoteFilesData.LocalPath(fileName));
+      FileInfo file = new FileInfo(RemoteFilesData.LocalPath(fileName));
       StreamWriter writer;
-      if (!t.Exists)
+      if (!file.Exists)
       {
-        writer = t.CreateText();
+        writer = file.CreateText();
       }
       else
       {
-        t.Delete();
-        writer = t.CreateText();
+        file.Delete();
+        writer = file.CreateText();
       }
       using (writer)
       {
@@ -278,8 +278,8 @@ public class RemoteFilesData : MonoBehaviour
   {
     try
     {
-      FileInfo t = new FileInfo(RemoteFilesData.LocalPath(fileName));
-      using (BinaryWriter writer = new BinaryWriter(t.Create()))
+      FileInfo file = new FileInfo(RemoteFilesData.LocalPath(fileName));
+      using (BinaryWriter writer = new BinaryWriter(file.Create()))
       {
         writer.Write(data);
       }
@@ -300,16 +300,16 @@ public class RemoteFilesData : MonoBehaviour
 
   public static string LoadFile(string fileName)
   {
-    string s = string.Empty;
+    string text = string.Empty;
     string path = RemoteFilesData.LocalPath(fileName);
     if (File.Exists(path))
     {
-      using (StreamReader t = File.OpenText(path))
+      using (StreamReader reader = File.OpenText(path))
       {
-        s = t.ReadToEnd();
+        text = reader.ReadToEnd();
       }
     }
-    return s;
+    return text;
   }
 
   public static byte[] LoadFileBinary(string path)
