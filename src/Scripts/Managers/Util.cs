@@ -257,8 +257,8 @@ public class Util : MonoBehaviour
       //readable permission         
       try
       {
-        DirectoryInfo dict = new DirectoryInfo(path);
-        var tmp = dict.GetDirectories();
+        DirectoryInfo dir = new DirectoryInfo(path);
+        dir.GetDirectories();
         return true;
       }
       catch
