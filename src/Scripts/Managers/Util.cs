@@ -129,23 +129,23 @@ public class Util : MonoBehaviour
   {
     int h = sourceTex.height;
     int w = sourceTex.width;
-    float x0 = h / 2 - 1, y0 = h / 2 - 1;
-    float x1 = w / 2 - 1;
+    float radius = h / 2 - 1, centerY = h / 2 - 1;
+    float centerX = w / 2 - 1;
 
     Color[] pixel = sourceTex.GetPixels(0, 0, sourceTex.width, sourceTex.height);
     Texture2D texture = new Texture2D(w, h);
     for (int i = 0; i < h * w; ++i)
     {
-      int x = Mathf.FloorToInt(i / w);
-      int y = Mathf.FloorToInt(i - x * w);
+      int y = Mathf.FloorToInt(i / w);
+      int x = Mathf.FloorToInt(i - y * w);
 
-      if (x0 * x0 >= (y - x1) * (y - x1) + (x - y0) * (x - y0))
+      if (radius * radius >= (x - centerX) * (x - centerX) + (y - centerY) * (y - centerY))
       {
-        texture.SetPixel(y, x, pixel[i]);
+        texture.SetPixel(x, y, pixel[i]);
       }
       else
       {
-        texture.SetPixel(y, x, Color.clear);
+        texture.SetPixel(x, y, Color.clear);
       }
     }
     texture.Apply();
