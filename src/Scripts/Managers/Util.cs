@@ -302,7 +302,7 @@ public class Util : MonoBehaviour
 
   public static Vector3 SetPositionXZ_Ratio(Vector3 position, float x, float z)
   {
-    if (Spawner.s != null && Spawner.s.themeId == 3)
+    if (Spawner.s != null && Spawner.s.themeId == (int)THEME_STAGE.Soundball)
     {
       position.y *= x / position.x;
     }
