@@ -78,10 +78,10 @@ public class LeaderBoardUI : MonoBehaviour
         if (BoardManager.instance == null)
         {
             AnalyticHelper.button_click(FIRE_EVENT.Button_LeaderBoardHome);
-            var temp = Util.ShowPopUp("LeaderBoard");
-            if (temp != null)
+            var popup = Util.ShowPopUp("LeaderBoard");
+            if (popup != null)
             {
-                temp.GetComponent<BoardManager>().SetupBoard(boardID, yourScore);
+                popup.GetComponent<BoardManager>().SetupBoard(boardID, yourScore);
             }
         }
     }
